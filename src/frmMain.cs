@@ -1,0 +1,1078 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+
+namespace DorneVex
+{
+    public partial class frmMain : Form
+    {
+        /// <summary>
+        /// Validates the time picked in dtpSCTimeInput against the current product's record and
+        /// writes it back only when valid. The Tag of dtpSCTimeInput says which field is being
+        /// edited: one of the three shake boxes or one of the twelve cook segment boxes. Returns
+        /// false and shows a warning when the value breaks a rule.
+        /// </summary>
+        private unsafe bool readTimeInput()
+        {
+            Int32 num;
+            bool updated = true;
+            int num2 = 0;
+
+            // Each product record is 694 bytes, and there are 40 of them (27760 bytes in all). All
+            // offsets below are relative to this base, so for example the base + 586 here is
+            // absolute byte 938 of the record.
+            byte* ptr = (byte*)Menus.JC6Menus_getProductsMenu() + currentProduct * 694 + 352;// Menu Jump + BookmarkProduct index + Offset ( Products in Library )
+            // Whole seconds taken from the picker. Both the checks and the stored value use this
+            // number.
+            num = Utility.Utility_getTimeSeconds(dtpSCTimeInput.Value);
+            string display = Utility.Utility_getTimeString(dtpSCTimeInput.Value);
+            string title;
+            // Times are stored as 16-bit values spaced 6 bytes apart. Shakes are at 670, 676 and
+            // 682, and cook segment j is at 592 + j*6.
+            ushort* maxCookTime = (ushort*)(ptr + 586);
+            ushort* shake1Time = (ushort*)(ptr + 670);
+            ushort* shake2Time = (ushort*)(ptr + 676);
+            ushort* shake3Time = (ushort*)(ptr + 682);
+
+            if (object.Equals(dtpSCTimeInput.Tag, txtSCShake1Time))
+            {
+                // A shake time of 0 means the shake is unused, so it does not constrain the order.
+                // Shake 1 must stay below the cook time and below every shake that is set.
+                if (num < *maxCookTime && (*shake2Time > num || 0 == *shake2Time) && (*shake3Time > num || 0 == *shake3Time))
+                {
+                    updated = true;
+                }
+                else
+                {
+                    updated = false;
+                }
+                if (updated)
+                {
+
+                    txtSCShake1Time.Text = display;
+                    *shake1Time = (UInt16)num;
+                }
+                else if (*shake2Time == 0 && *shake3Time == 0)
+                {
+                    MessageBox.Show("Value is out of valid range! Value must be less than cook time", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                }
+                else
+                {
+                    MessageBox.Show("Value is out of valid range! Value must be less than cook time\nand less than shake 2 and shake3 times", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                }
+            }
+            else if (object.Equals(dtpSCTimeInput.Tag, txtSCShake2Time))
+            {
+                // Shake 2 must be strictly above shake 1, below the cook time, and below shake 3
+                // if shake 3 is set.
+                if (num < *maxCookTime && (*shake3Time > num || 0 == *shake3Time) && *shake1Time < num)
+                {
+                    updated = true;
+                }
+                else
+                {
+                    updated = false;
+                }
+                if (updated)
+                {
+
+                    txtSCShake2Time.Text = display;
+                    *shake2Time = (UInt16)num;
+                }
+                else if (*shake3Time == 0)
+                {
+                    MessageBox.Show("Value is out of valid range! Value must be less than cook time", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                }
+                else
+                {
+                    MessageBox.Show("Value is out of valid range! Value must be less than cook time, less than shake 3 time and greater than shake1 time", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                }
+            }
+            else if (object.Equals(dtpSCTimeInput.Tag, txtSCShake3Time))
+            {
+                // Shake 3 has no zero exemption for the others. It must exceed both shake 1 and
+                // shake 2; an unset shake counts as 0 here.
+                if (num < *maxCookTime && num > *shake2Time && num > *shake1Time)
+                {
+                    updated = true;
+                }
+                else
+                {
+                    updated = false;
+                }
+                if (updated)
+                {
+
+                    txtSCShake3Time.Text = display;
+                    *shake3Time = (UInt16)num;
+                }
+                else
+                {
+                    MessageBox.Show("Value is out of valid range! Value must be less than cook time and greater than shake1 and shake2 times", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                }
+            }
+            else
+            {
+                // Finds the cook segment box that owns the picker. Setting j to 12 after a match
+                // stops the search after that one segment.
+                int j = 0;
+
+                do
+                {
+                    if (object.Equals(dtpSCTimeInput.Tag, txtSCCookTime[j]))
+                    {
+                        int num5 = 0;
+                        int num6 = 0;
+                        int num7 = 0;
+                        // Sums segments 0 to j-1 two at a time, reading segment k at 592 + 6k and
+                        // segment k+1 at 598 + 6k. num9 is the number of pairs and num7 is the
+                        // number of segments already added. Example for j = 5: num9 = 2, so
+                        // segments 0 to 3 are summed and num7 = 4.
+                        if (2 <= j)
+                        {
+                            byte* ptr2 = ptr + 598;
+                            uint num9 = (uint)((j - 2 >> 1) + 1);
+                            num7 = (Int32)(num9 << 1);
+                            do
+                            {
+                                num5 = *(ushort*)(ptr2 - 6) + num5;
+                                num6 = *(ushort*)ptr2 + num6;
+                                ptr2 = ptr2 + 0xC;
+                                num9--;
+                            }
+                            while (num9 > 0);
+                        }
+                        // When j is odd, one earlier segment remains unpaired; this adds segment
+                        // num7. For j = 5 that is segment 4, and for j = 1 it is segment 0. For j
+                        // = 0 nothing is added.
+                        if (num7 < j)
+                        {
+                            num2 = *(ushort*)(ptr + num7 * 6 + 592) + num2;
+                        }
+                        num2 = num6 + num5 + num2;
+                        UInt16 num8 = *maxCookTime;
+                        // The earlier segments plus the new value must fit within the total cook
+                        // time. Example: max 300, earlier segments 120 + 90, so the new value may
+                        // be at most 90. Later segments are not part of this sum.
+                        if (num2 <= num8 && num8 >= (num2 + num))
+                        {
+
+                            // Separate per-segment limit of 0 to 3600 seconds. It is only checked
+                            // once the total fits.
+                            if (num >= 0 && num <= 3600)
+                            {
+                                updated = true;
+                            }
+                            else
+                            {
+                                updated = false;
+                            }
+
+                            if (updated)
+                            {
+
+                                txtSCCookTime[j].Text = display;
+
+                                *(ushort*)(ptr + j * 6 + 592) = (UInt16)num;
+                            }
+                            else
+                            {
+                                title = "Warning";
+                                string val_80 = " to ";
+
+                                MessageBox.Show("Value is out of valid range! Valid range is from " + Utility.Utility_getTimeString((ushort)0) + val_80 + Utility.Utility_getTimeString((ushort)3600), title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                            }
+                        }
+                        else
+                        {
+                            updated = false;
+                            MessageBox.Show("Value is out of valid range! Addition of Segmented cook times should be less than or equal to Total Cook Time", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        }
+                        j = 12;//end loop
+
+                    }
+
+                    j++;
+                }
+                while (j < 12);
+
+            }
+
+            // Keeps the form reachable until this method returns.
+            GC.KeepAlive(this);
+
+            return updated;
+        }
+
+        /// <summary>
+        /// Starts a new menu. It goes ahead on No, or on Yes only if every group has a name and the
+        /// save succeeds. Cancel, or a failed save, leaves the current menu untouched.
+        /// </summary>
+        private void newMenuFile()
+        {
+            string title;
+
+            DialogResult dialogResult = MessageBox.Show("Save menu file?", "Save...", MessageBoxButtons.YesNoCancel);
+
+            if (dialogResult == DialogResult.No || (dialogResult == DialogResult.Yes && !this.isAnyGroupNameEmpty() && this.saveMenuFile()))
+            {
+
+
+                this.loadDefaultMenu();
+                this.menuFileName = "";
+
+                currentInputLanguage = 0;
+                cbInputLanguage.SelectedIndex = 0;
+                languageselection.SelectedIndex = currentInputLanguage;
+
+                SCcurrentInputLanguage = 0;
+                cbSCInputLanguage.SelectedIndex = 0;
+                languageselection.SelectedIndex = SCcurrentInputLanguage;
+
+
+                // Resets to the first product before reloading the grids, so the selection always
+                // points at a valid row.
+                currentProduct = 0;
+                this.dgvMenuItems.FirstDisplayedScrollingRowIndex = 0;
+                this.loadProductNames();
+                loadSelectedProduct();
+
+
+                this.pnlMenuGroups.Visible = false;
+                this.pnlSegmentedCook.Visible = false;
+                this.pnlMenuProducts.Visible = true;
+
+                // A new menu has no file name yet, so the title ends after the separator.
+                title = "LANRILIN MenuSync" + " - ";
+                this.Text = title;
+
+            }
+        }
+
+        /// <summary>
+        /// Fills in empty product names, refreshes the lanes, then writes to the current file or
+        /// asks for a new one. Returns false if any lane has no product, or if the write fails or
+        /// is cancelled.
+        /// </summary>
+        private unsafe bool saveMenuFile()
+        {
+            uint j, k;
+            int num2 = 0;
+            Int32 indx = 0;
+            byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();//Jump to Menu array
+
+            //Bookmark products
+
+            byte* productLibrary = productsMenu + 0x163;
+
+            k = 40u;
+
+            do
+            {
+                // Only products whose flag is exactly 1 are normalised.
+                if (productLibrary[664] == 1)
+                {
+                    int i = 0;
+                    byte* productLibrary2 = productLibrary;
+
+                    // Counts empty language names in num2. indx ends up as the last language that
+                    // has a name.
+                    do
+                    {
+                        byte* strAbbreviated = productLibrary2;
+                        while (*strAbbreviated != 0)
+                        {
+                            strAbbreviated++;
+                        }
+                        if (strAbbreviated - productLibrary2 == 0)
+                        {
+                            num2++;
+
+                        }
+                        else
+                        {
+                            indx = i;
+                        }
+                        i++;
+                        productLibrary2 = productLibrary2 + 0x3A;
+
+                    } while (i < 0xA);
+                    // A product with no name in any language is switched off rather than saved
+                    // without a name.
+                    if (num2 == 0xA)
+                    {
+                        productLibrary[664] = 0;
+                    }
+                    else if (num2 >= 1)
+                    {
+                        // Fills each empty language slot. If language 0 is empty, it is filled
+                        // first from language indx. After that language 0 is non-empty, so the
+                        // other empty slots receive a copy of language 0. Copies are limited to
+                        // the 58-byte slot size.
+                        byte* productLibrary3 = productLibrary;
+                        j = 0xAU;
+                        do
+                        {
+                            byte* value = productLibrary;
+                            while (*value != 0)
+                            {
+                                value++;
+                            }
+                            if (value - productLibrary == 0)
+                            {
+                                Utility.strcpy_s((sbyte*)productLibrary3, 0x3A, (sbyte*)(productLibrary + indx * 0x3A));
+                            }
+                            else
+                            {
+                                byte* productLibrary4 = productLibrary3;
+                                while (*productLibrary4 != 0)
+                                {
+                                    productLibrary4++;
+                                }
+                                if (productLibrary4 - productLibrary3 == 0)
+                                {
+                                    Utility.strcpy_s((sbyte*)productLibrary3, 0x3A, (sbyte*)productLibrary);
+                                }
+                            }
+                            productLibrary3 = productLibrary3 + 0x3A;
+                            j--;
+
+                        } while (j > 0);
+
+                    }
+                    // The counters are reset per product. Without this, empties from earlier
+                    // products would add up and the test for 10 empties would misfire.
+                    num2 = 0;
+                    indx = 0;
+
+                }
+
+                productLibrary = productLibrary + 0x2AE;
+                k--;
+
+            } while (k > 0);
+
+            // Refreshes the lanes before the lane check below.
+            this.loadAllLanes();
+
+            // Bytes 420834 to 420845 hold the product chosen for each of the 12 lanes, where 0
+            // means none. Saving is refused until every lane has a product.
+            if (productsMenu[420834] != 0 && productsMenu[420835] != 0 && productsMenu[420836] != 0 && productsMenu[420837] != 0 && productsMenu[420838] != 0 && productsMenu[420839] != 0 && productsMenu[420840] != 0 && productsMenu[420841] != 0 && productsMenu[420842] != 0 && productsMenu[420843] != 0 && productsMenu[420844] != 0 && productsMenu[420845] != 0)
+            {
+                if (this.menuFileName.Length > 0)
+                {
+                    return this.writeMenuFile(this.menuFileName);
+                }
+                return this.saveAsNewMenuFile();
+            }
+            MessageBox.Show("Select Product In All Lanes ");
+            return false;
+
+        }
+
+        /// <summary>
+        /// Same name normalisation and lane check as saveMenuFile, followed by a Save dialog. The
+        /// file name and title change only after a successful write.
+        /// </summary>
+        private unsafe bool saveAsNewMenuFile()
+        {
+            int i = 0;
+            Int32 num1 = 0;
+            Int32 num2;
+            string title;
+            byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
+            bool flag = false;
+
+            //Bookmark products
+
+            byte* productLibrary = productsMenu + 0x163;
+            uint num3;
+            for (num3 = 40U; num3 > 0U; num3--)
+            {
+                if (productLibrary[664] == 1)
+                {
+                    byte* productLibrary_1 = productLibrary;
+                    for (num2 = 0; num2 < 10; num2++)
+                    {
+                        byte* productLibrary_3 = productLibrary_1;
+
+                        while (*productLibrary_3 != 0)
+                        {
+                            productLibrary_3++;
+                        }
+
+                        if (productLibrary_3 - productLibrary_1 == 0)
+                        {
+                            ++i;
+                        }
+                        else
+                        {
+                            num1 = num2;
+                        }
+
+
+                        productLibrary_1 = productLibrary_1 + 0x3A;
+                    }
+                    if (i == 10)
+                    {
+                        productLibrary[664] = 0;
+                    }
+                    else if (i >= 1)
+                    {
+                        byte* productLibrary_4 = productLibrary;
+                        uint num_3 = 10U;
+                        while (num_3 > 0U)
+                        {
+                            byte* productLibrary_5 = productLibrary;
+                            while (*productLibrary_5 != 0)
+                            {
+                                productLibrary_5++;
+                            }
+
+                            if (productLibrary_5 - productLibrary == 0)
+                            {
+                                Utility.strcpy_s((sbyte*)productLibrary_4, 0x3A, (sbyte*)(productLibrary + num1 * 0x3A));
+                            }
+                            else
+                            {
+                                byte* productLibrary_6 = productLibrary_4;
+                                while (*productLibrary_6 != 0)
+                                {
+                                    productLibrary_6++;
+                                }
+
+                                if (productLibrary_6 - productLibrary_4 == 0)
+                                {
+                                    Utility.strcpy_s((sbyte*)productLibrary_4, 0x3A, (sbyte*)productLibrary);
+                                }
+                            }
+                            productLibrary_4 = productLibrary_4 + 0x3A;
+                            --num_3;
+                        }
+                    }
+                    i = 0;
+                    num1 = 0;
+                }
+
+
+                productLibrary = productLibrary + 0x2AE;
+            }
+
+
+
+            loadAllLanes();
+
+            if (productsMenu[420834] != 0 && productsMenu[420835] != 0 && productsMenu[420836] != 0 && productsMenu[420837] != 0 && productsMenu[420838] != 0 && productsMenu[420839] != 0 && productsMenu[420840] != 0 && productsMenu[420841] != 0 && productsMenu[420842] != 0 && productsMenu[420843] != 0 && productsMenu[420844] != 0 && productsMenu[420845] != 0)
+            {
+                // Group names are checked here before the dialog opens, so an empty group name
+                // cancels the save silently.
+                if (!isAnyGroupNameEmpty() && dlgSaveFile.ShowDialog() == DialogResult.OK)
+                {
+                    string fileName = dlgSaveFile.FileName;
+                    if (writeMenuFile(fileName))
+                    {
+                        menuFileName = fileName;
+                        flag = true;
+                        title = "LANRILIN MenuSync" + " - ";
+                        // The title shows only the part of the path after the last backslash.
+                        title += menuFileName.Substring(menuFileName.LastIndexOf('\\') + 1);
+                        Text = title;
+                    }
+                }
+            }
+            else
+            {
+                MessageBox.Show("Select Product In All Lanes ");
+            }
+            return flag;
+        }
+
+        /// <summary>
+        /// Opens a menu file after offering to save the current one. Cancel, a failed save or a
+        /// cancelled dialog leaves everything unchanged. If the file cannot be read, the default
+        /// menu is loaded instead and no file name is kept.
+        /// </summary>
+        private bool openMenuFile()
+        {
+            string text;
+            string src;
+            bool result = false;
+
+            DialogResult dialogResult = MessageBox.Show("Save menu file?", "Save...", MessageBoxButtons.YesNoCancel);
+            if ((dialogResult == DialogResult.No || (dialogResult == DialogResult.Yes && this.saveMenuFile())) && dlgOpenFile.ShowDialog() == DialogResult.OK)
+            {
+                src = dlgOpenFile.FileName;
+                text = "LANRILIN MenuSync" + " - ";
+                if (readMenuFile(src))
+                {
+                    this.menuFileName = src;
+                    result = true;
+                    int num = src.LastIndexOf('\\');
+                    text += this.menuFileName.Substring(num + 1);
+                }
+                else
+                {
+                    this.menuFileName = "";   //Load NEW menu 
+                    this.loadDefaultMenu();
+
+                }
+                // Set in both cases. After a failed read the title has no file name.
+                this.Text = text;
+
+                currentInputLanguage = 0;
+                cbInputLanguage.SelectedIndex = 0;
+                languageselection.SelectedIndex = currentInputLanguage;
+
+                SCcurrentInputLanguage = 0;
+                cbSCInputLanguage.SelectedIndex = 0;
+                languageselection.SelectedIndex = SCcurrentInputLanguage;
+
+
+                this.currentProduct = 0;
+                this.dgvMenuItems.FirstDisplayedScrollingRowIndex = 0;
+                this.loadProductNames();
+                this.loadSelectedProduct();
+                this.loadSelectionFeilds();
+
+
+                this.pnlMenuGroups.Visible = false;
+                this.pnlSegmentedCook.Visible = false;
+                this.pnlMenuProducts.Visible = true;
+
+            }
+
+            GC.KeepAlive(this);
+            return result;
+        }
+
+        /// <summary>
+        /// Fills the group grids from the shared menu memory and selects group 0 if any groups
+        /// exist.
+        /// </summary>
+        private unsafe void setGroupsView()
+        {
+            cbGroupLanguage.SelectedIndex = currentInputLanguage;
+            // The base + 352 points 3 bytes before the first product name, so + 3 reaches language
+            // 0. Index 667 is the enable flag at absolute 1019.
+            byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu() + 352;
+            int zero = 0;
+
+            do
+            {
+                Color window = SystemColors.Window;
+                dgvMenuGroupProducts.Rows[zero].DefaultCellStyle.BackColor = window;
+                dgvMenuGroupProducts.Rows[zero].Cells[0].Value = Convert.ToString(zero + 1);
+                dgvMenuGroupProducts.Rows[zero].Cells[1].Value = false;
+                var productAbbreviated = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productsMenu + currentInputLanguage * 0x3A + 0x3));
+                dgvMenuGroupProducts.Rows[zero].Cells[2].Value = productAbbreviated;
+
+                if (productsMenu[667] == 0)
+                {
+                    window = SystemColors.Window;
+                    dgvMenuGroupProducts.Rows[zero].DefaultCellStyle.BackColor = window;
+                }
+                zero += 1;
+                productsMenu = productsMenu + 0x2AE;
+
+            } while (zero < 40);
+
+
+
+            byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
+
+            //Fix Groups 
+
+            if (productGroups[2] >= 8)
+            {
+                productGroups[2] = 0;
+            }
+
+            dgvMenuGroups.Rows.Clear();
+            byte b = productGroups[2];
+            if (0 < b)
+            {
+                this.dgvMenuGroups.Rows.Add((int)b);
+            }
+
+            this.lanegroup.Items.Clear();
+            int num2 = 0;
+            if (0 < productGroups[2])
+            {
+                do
+                {
+                    this.dgvMenuGroups.Rows[num2].Cells[0].Value = Convert.ToString((num2 + 1));
+                    // Group names are 28 bytes (0x1C), starting at offset 0x27. There are 8 slots
+                    // per language, so the index is language * 8 + group.
+                    string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + num2) * 0x1C + 0x27));
+
+                    this.dgvMenuGroups.Rows[num2].Cells[1].Value = text;
+                    DataGridView dataGridView = this.dgvMenuGroups;
+
+                    this.dgvMenuGroups.Rows[num2].DefaultCellStyle.Font = dataGridView.Font;
+
+                    object[] items = new object[]
+                    {
+                text
+                    };
+                    this.lanegroup.Items.AddRange(items);
+                    num2++;
+
+
+                }
+
+                while (num2 < productGroups[2]);
+
+
+            }
+            // The extra item is always last, so its index equals the group count. SaveData relies
+            // on this position.
+            string text3 = "ALL RECIPE";
+
+            this.lanegroup.Items.Add(text3);
+
+            this.currentGroup = 0;
+            if (productGroups[2] > 0)
+            {
+                this.dgvMenuGroups.Rows[0].Selected = true;
+                this.loadSelectedGroup();
+                this.lblGroupName.Enabled = true;
+                this.txtGroupName.Enabled = true;
+                this.pnlGroupEnable.Enabled = true;
+            }
+            else
+            {
+                this.lblGroupName.Enabled = false;
+                this.txtGroupName.Enabled = false;
+                this.pnlGroupEnable.Enabled = false;
+                this.rbGroupDisabled.Checked = true;
+                this.txtGroupName.Text = "";
+            }
+
+            GC.KeepAlive(this);
+        }
+
+
+
+        private unsafe void loadGroupAndProductNames()
+        {
+            int rowIndex;
+            byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
+            this.lanegroup.Items.Clear();
+            int num = 0;
+            if (0 < productGroups[2])
+            {
+                do
+                {
+                    string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + num) * 0x1C + 0x27));
+                    this.dgvMenuGroups.Rows[num].Cells[1].Value = text;
+                    object[] items = new object[]
+                    {
+                text
+                    };
+                    this.lanegroup.Items.AddRange(items);
+                    num++;
+                }
+                while (num < productGroups[2]);
+            }
+            byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
+            rowIndex = 0;
+            int i = 0;
+            do
+            {
+                string text2 = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productsMenu + (this.currentInputLanguage * 0x3A + i) + 0x163));
+                this.dgvMenuGroupProducts.Rows[rowIndex].Cells[2].Value = text2;
+                rowIndex++;
+                i += 694;
+            }
+            while (i < 27760);
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Shows the current group's name and enable state, and refills the twelve lane lists with
+        /// that group's products. When "ALL RECIPE" is selected, the lists get every enabled
+        /// product instead.
+        /// </summary>
+        private unsafe void loadSelectedGroup()
+        {
+            int num;
+            byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
+            string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + this.currentGroup) * 0x1C + 0x27));
+
+            //Group name
+
+            if (3 == this.currentInputLanguage)
+            {
+                txtGroupName.MaxLength = 9;
+            }
+            else
+            {
+                txtGroupName.MaxLength = 10;
+            }
+            string text_2 = text;
+            this.txtGroupName.Text = text_2;
+            // Group enable flags are one byte per group, starting at offset 4. A value of 1 means
+            // enabled.
+            if (1 == productGroups[this.currentGroup + 4])
+            {
+                rbGroupEnabled.Checked = true;
+            }
+            else
+            {
+                rbGroupDisabled.Checked = true;
+            }
+            string text_3 = "ALL RECIPE";
+
+            if (this.lanegroup.SelectedItem != (object)text_3)
+            {
+                string cellValue = text_2;
+                dgvMenuGroups.Rows[this.currentGroup].Cells[1].Value = cellValue;
+
+
+                Font defaultCellStyle = new Font(this.dgvMenuGroups.Font, FontStyle.Bold);
+
+                int rowIndex = 0;
+                if (0 < productGroups[2])
+                {
+                    byte* productGroupsPtr = productGroups + 4;
+                    do
+                    {
+                        // Enabled groups are drawn in bold.
+                        if (1 == productGroupsPtr[rowIndex])
+                        {
+                            this.dgvMenuGroups.Rows[rowIndex].DefaultCellStyle.Font = defaultCellStyle;
+                        }
+                        else
+                        {
+                            DataGridView dataGridView = this.dgvMenuGroups;
+                            this.dgvMenuGroups.Rows[rowIndex].DefaultCellStyle.Font = dataGridView.Font;
+                        }
+                        rowIndex++;
+                    }
+                    while (rowIndex < productGroups[2]);
+                }
+
+                //Getting Bit value from cmgroup
+                num = 1 << (this.currentGroup + 1);
+
+
+                byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
+                this.lanesclear();
+
+                int cIndex = 0;
+                int j = 0;
+                // Byte 1017 of each record is its group membership mask. j steps a whole record at
+                // a time.
+                byte* productLibrary2 = productsMenu + 1017;
+
+                do
+                {
+                    // Every member product is added to all 12 lanes in the same order. SaveData
+                    // counts members in this same order to map a list index back to a product.
+                    if ((productLibrary2[j] & num) == num)
+                    {
+
+                        string text2;
+
+
+                        this.dgvMenuGroupProducts.Rows[cIndex].Cells[1].Value = true;
+                        text2 = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productsMenu + (this.currentInputLanguage * 0x3A + j) + 0x163));
+                        object[] items13 = new object[]
+                           {
+                              text2
+                           };
+                        this.lane1.Items.AddRange(items13);
+
+                        object[] items = new object[]
+                         {
+                             text2
+                         };
+                        this.lane2.Items.AddRange(items);
+
+                        object[] items2 = new object[]
+                        {
+                             text2
+                         };
+                        this.lane3.Items.AddRange(items2);
+
+                        object[] items3 = new object[]
+                        {
+                            text2
+                         };
+                        this.lane4.Items.AddRange(items3);
+
+                        object[] items4 = new object[]
+                        {
+                            text2
+                        };
+                        this.lane5.Items.AddRange(items4);
+
+                        object[] items5 = new object[]
+                        {
+                             text2
+                         };
+                        this.lane6.Items.AddRange(items5);
+
+                        object[] items6 = new object[]
+                        {
+                            text2
+                         };
+                        this.lane7.Items.AddRange(items6);
+
+                        object[] items7 = new object[]
+                        {
+                            text2
+                        };
+                        this.lane8.Items.AddRange(items7);
+
+                        object[] items8 = new object[]
+                        {
+                            text2
+                        };
+                        this.lane9.Items.AddRange(items8);
+
+                        object[] items9 = new object[]
+                        {
+                             text2
+                        };
+                        this.lane10.Items.AddRange(items9);
+
+                        object[] items10 = new object[]
+                        {
+                            text2
+                         };
+                        this.lane11.Items.AddRange(items10);
+
+                        object[] items11 = new object[]
+                        {
+                            text2
+                        };
+                        this.lane12.Items.AddRange(items11);
+
+                    }
+                    else
+                    {
+                        this.dgvMenuGroupProducts.Rows[cIndex].Cells[1].Value = false;
+                    }
+                    cIndex = cIndex + 1;
+                    j += 694;
+
+                }
+                while (j < 27760);
+
+            }
+            else
+            {
+                string text4 = "ALL RECIPE";
+                if (lanegroup.SelectedItem == (object)text4)
+                {
+                    this.lanesclear();
+                    int i = 0;
+                    int index = 0;
+                    do
+                    {
+                        byte* productsMenu2 = (byte*)Menus.JC6Menus_getProductsMenu();
+                        // Offset 355 + 664 is the product enable flag, so only enabled products
+                        // are listed here.
+                        if (productsMenu2[index + 355 + 664] != 0)
+                        {
+                            string text2;
+                            this.dgvMenuGroupProducts.Rows[i].Cells[1].Value = true;
+                            text2 = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productsMenu2 + (this.currentInputLanguage * 58 + index) + 355));
+                            object[] items = new object[]
+                            {
+                                text2
+                            };
+                            this.lane1.Items.AddRange(items);
+                            object[] items2 = new object[]
+                            {
+                             text2
+                            };
+                            this.lane2.Items.AddRange(items2);
+                            object[] items3 = new object[]
+                            {
+                             text2
+                            };
+                            this.lane3.Items.AddRange(items3);
+                            object[] items4 = new object[]
+                            {
+                             text2
+                            };
+                            this.lane4.Items.AddRange(items4);
+                            object[] items5 = new object[]
+                            {
+                                                text2
+                            };
+                            this.lane5.Items.AddRange(items5);
+                            object[] items6 = new object[]
+                            {
+                                text2
+                            };
+                            this.lane6.Items.AddRange(items6);
+                            object[] items7 = new object[]
+                            {
+                                text2
+                            };
+                            this.lane7.Items.AddRange(items7);
+                            object[] items8 = new object[]
+                            {
+                                text2
+                            };
+                            this.lane8.Items.AddRange(items8);
+                            object[] items9 = new object[]
+                            {
+                                text2
+                            };
+                            this.lane9.Items.AddRange(items9);
+                            object[] items10 = new object[]
+                             {
+                                 text2
+                             };
+                            this.lane10.Items.AddRange(items10);
+                            object[] items11 = new object[]
+                            {
+                                text2
+                            };
+                            this.lane11.Items.AddRange(items11);
+                            object[] items12 = new object[]
+                            {
+                                text2
+                            };
+                            this.lane12.Items.AddRange(items12);
+                        }
+                        i++;
+                        index += 694;
+                    }
+                    while (index < 27760);
+                }
+            }
+
+            GC.KeepAlive(this);
+        }
+
+
+        /// <summary>
+        /// Toggles whether the product at the given row belongs to the current group. This is
+        /// ignored for disabled products or when no groups exist.
+        /// </summary>
+        private unsafe void groupProductClicked(int index)
+        {
+            int num;
+            byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
+
+            byte* ptr = (byte*)Menus.JC6Menus_getProductsMenu() + (index * 0x2ae);
+
+            if (ptr[1019] != 0 && productGroups[2] > 0)
+            {
+                num = 1 << (this.currentGroup + 1);
+                if (Convert.ToBoolean(this.dgvMenuGroupProducts.Rows[index].Cells[1].Value))
+                {
+                    this.dgvMenuGroupProducts.Rows[index].Cells[1].Value = false;
+                    // Clears only this group's bit and leaves membership in other groups intact.
+                    ptr[1017] = (byte)(ptr[1017] & ~num);
+                }
+                else
+                {
+                    this.dgvMenuGroupProducts.Rows[index].Cells[1].Value = true;
+                    ptr[1017] = (byte)(ptr[1017] | num);
+                }
+            }
+
+            GC.KeepAlive(this);
+        }
+
+        private void lanesclear()
+        {
+            this.lane1.Items.Clear();
+            this.lane2.Items.Clear();
+            this.lane3.Items.Clear();
+            this.lane4.Items.Clear();
+            this.lane5.Items.Clear();
+            this.lane6.Items.Clear();
+            this.lane7.Items.Clear();
+            this.lane8.Items.Clear();
+            this.lane9.Items.Clear();
+            this.lane10.Items.Clear();
+            this.lane11.Items.Clear();
+            this.lane12.Items.Clear();
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Stores the product picked in a lane list as a 1-based product number, where 0 means
+        /// none. laneProductIndex is the index in the lane list, so it is mapped back by counting
+        /// eligible products in the same order used to fill the lists.
+        /// </summary>
+        private unsafe void SaveData(int lanegroupIndex, int laneProductIndex, int laneIndex)
+        {
+            int num = 0;
+            int selectedIndex = 0;
+            int laneOffset;
+            byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
+            int num2 = 1 << (lanegroupIndex + 1);
+            byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
+
+            // A group index equal to the group count means "ALL RECIPE", the last item in
+            // lanegroup.
+            if (lanegroupIndex == productGroups[2])
+            {
+                // all recipes
+                int num3 = 0;
+                byte* productLibrary = productsMenu + 1019;
+                do
+                {
+                    // Only enabled products were listed, so only they are counted here.
+                    if (0U < productLibrary[0])
+                    {
+                        if (num == laneProductIndex)
+                        {
+                            selectedIndex = num3 + 1;
+                        }
+                        num++;
+                    }
+                    num3++;
+
+                    productLibrary += 0x2ae;
+
+                } while (num3 < 40);
+
+                // laneIndex is 1-based. Lanes 1 to 12 of the all-recipes set map to bytes 420834
+                // to 420845, which are the bytes the save check reads.
+                laneOffset = laneIndex - 1;
+            }
+            else
+            {
+                // all other groups
+                int num4 = 0;
+                byte* productLibrary2 = productsMenu + 1019;
+                do
+                {
+                    // Offset -2 from the flag is the group mask at 1017. A product must be both in
+                    // the group and enabled to match the list.
+                    if ((productLibrary2[-2] & num2) == num2 && 0U < productLibrary2[0])
+                    {
+                        if (num == laneProductIndex)
+                        {
+                            selectedIndex = num4 + 1;
+                        }
+                        num++;
+                    }
+                    num4++;
+                    productLibrary2 = productLibrary2 + 0x2AE;
+                } while (num4 < 40);
+                // Each group has its own 24-byte block of lane slots. Example: group 0, lane 1
+                // gives offset 1 + 0 + 23 = 24, which is byte 420858.
+                laneOffset = laneIndex + lanegroupIndex * 0x18 + 0x17;
+            }
+
+
+            // If no product matched, selectedIndex stays 0 and the lane is cleared.
+            productsMenu[laneOffset + 420834] = (byte)selectedIndex;
+
+            GC.KeepAlive(this);
+        }
+    }
+
+}
