@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
@@ -55,6 +56,25 @@ namespace DorneVex
         /// </summary>
         private const int GROUP_NAMES_LANGUAGE_SIZE = 224;
         private const int GROUP_NAME_SIZE = 28;
+        private const int PRODUCT_NAMES_OFFSET = 3;
+        private const int PRODUCT_NAME_SIZE = 58;
+
+        private int currentProduct;
+        private int currentGroup;
+        private int currentInputLanguage;
+        private int SCcurrentInputLanguage;
+        /// <summary>
+        /// 1-based index in lanegroup; 0 until a lane group is chosen.
+        /// </summary>
+        private int SelectLaneGroup;
+        private int SelectLaneLanguage = 1;
+        private string menuFileName = "";
+        private string nameOldValue;
+        // List indices last shown or stored, so that a refill of a list writes nothing back.
+        private int currentoption;
+        private int SCcurrentmodeshake1, SCcurrentnameshake1, SCcurrenttoneshake1;
+        private int SCcurrentmodeshake2, SCcurrentnameshake2, SCcurrenttoneshake2;
+        private int SCcurrentmodeshake3, SCcurrentnameshake3, SCcurrenttoneshake3;
 
         /// <summary>
         /// Load the lane group dropdowns 
@@ -1433,6 +1453,328 @@ namespace DorneVex
                 loadSelectedProduct();
 
             }
+        }
+
+        unsafe private void cbSCShake3Tone_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+
+            if (SCcurrenttoneshake3 != cbSCShake3Tone.SelectedIndex)
+            {
+                *(sbyte*)(menu + MENU_PRODUCTS_OFFSET + (currentProduct * PRODUCT_SIZE) + PRODUCT_SHAKE_OFFSET + (2 * PRODUCT_SHAKE_SIZE) + SHAKE_TONE_OFFSET) = (sbyte)cbSCShake3Tone.SelectedIndex;
+                SCcurrenttoneshake3 = cbSCShake3Tone.SelectedIndex;
+                loadProductNames();
+                loadSelectedProduct();
+            }
+        }
+
+        unsafe private byte* currentProductRecord()
+        {
+            return (byte*)Module1.JC6Menus_getProductsMenu() + MENU_PRODUCTS_OFFSET + currentProduct * PRODUCT_SIZE;
+        }
+
+        /// <summary>
+        /// The times and the temperatures are 16-bit fields, the other numbers single bytes.
+        /// </summary>
+        private bool isWideField(TextBox box)
+        {
+            return timeBoxes.Contains(box) || box == txtCookTemp || txtSCCookTemp.Contains(box);
+        }
+
+        /// <summary>
+        /// Stores text as UTF-8 in a name slot of size bytes, cut to fit.
+        /// </summary>
+        unsafe private static void storeName(byte* slot, int size, string text)
+        {
+            fixed (byte* utf8 = Encoding.UTF8.GetBytes(text + "\0"))
+            {
+                Utility.strcpy_s((sbyte*)slot, size, (sbyte*)utf8);
+            }
+        }
+
+        /// <summary>
+        /// Lists the product names in the language of the page that shows.
+        /// </summary>
+        unsafe private void loadProductNames()
+        {
+            int language = pnlSegmentedCook.Visible ? SCcurrentInputLanguage : currentInputLanguage;
+            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu() + MENU_PRODUCTS_OFFSET + PRODUCT_NAMES_OFFSET + language * PRODUCT_NAME_SIZE;
+
+            for (int itemNo = 0; itemNo < PRODUCT_COUNT; itemNo++)
+            {
+                dgvMenuItems.Rows[itemNo].Cells[0].Value = Convert.ToString(itemNo + 1);
+                dgvMenuItems.Rows[itemNo].Cells[1].Value = Utility.Utility_convertUtf8ToUnicode((sbyte*)(menu + itemNo * PRODUCT_SIZE));
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Shows the current product on both product pages. The cached list indices are set before
+        /// the lists, so their handlers write nothing back.
+        /// </summary>
+        unsafe private void loadSelectedProduct()
+        {
+            byte* ptr = currentProductRecord();
+            byte* shakes = ptr + PRODUCT_SHAKE_OFFSET;
+
+            txtProductName.Text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(ptr + PRODUCT_NAMES_OFFSET + currentInputLanguage * PRODUCT_NAME_SIZE)).Replace("\n", "\r\n");
+            foreach (TextBox box in valueBoxes)
+            {
+                int field = (int)box.Tag;
+                int value = isWideField(box) ? *(ushort*)(ptr + field) : ptr[field];
+                box.Text = timeBoxes.Contains(box) ? Utility.Utility_getTimeString((ushort)value) : Convert.ToString(value);
+            }
+            (ptr[PRODUCT_SOLD_OFFSET] != 0 ? rbProductEnabled : rbProductDisabled).Checked = true;
+            (ptr[(int)rbAIFEnabled.Tag] != 0 ? rbAIFEnabled : rbAIFDisabled).Checked = true;
+            (ptr[(int)rbSegmentEnabled.Tag] != 0 ? rbSegmentEnabled : rbSegmentDisabled).Checked = true;
+
+            currentoption = ptr[PRODUCT_AFTER_COOK_OFFSET];
+            cbAfterCooking.SelectedIndex = currentoption;
+            SCcurrentmodeshake1 = shakes[SHAKE_MODE_OFFSET];
+            SCcurrentnameshake1 = shakes[SHAKE_NAME_OFFSET];
+            SCcurrenttoneshake1 = shakes[SHAKE_TONE_OFFSET];
+            SCcurrentmodeshake2 = shakes[PRODUCT_SHAKE_SIZE + SHAKE_MODE_OFFSET];
+            SCcurrentnameshake2 = shakes[PRODUCT_SHAKE_SIZE + SHAKE_NAME_OFFSET];
+            SCcurrenttoneshake2 = shakes[PRODUCT_SHAKE_SIZE + SHAKE_TONE_OFFSET];
+            SCcurrentmodeshake3 = shakes[2 * PRODUCT_SHAKE_SIZE + SHAKE_MODE_OFFSET];
+            SCcurrentnameshake3 = shakes[2 * PRODUCT_SHAKE_SIZE + SHAKE_NAME_OFFSET];
+            SCcurrenttoneshake3 = shakes[2 * PRODUCT_SHAKE_SIZE + SHAKE_TONE_OFFSET];
+            cbSCShake1Mode.SelectedIndex = SCcurrentmodeshake1;
+            cbSCShake1Name.SelectedIndex = SCcurrentnameshake1;
+            cbSCShake1Tone.SelectedIndex = SCcurrenttoneshake1;
+            cbSCShake2Mode.SelectedIndex = SCcurrentmodeshake2;
+            cbSCShake2Name.SelectedIndex = SCcurrentnameshake2;
+            cbSCShake2Tone.SelectedIndex = SCcurrenttoneshake2;
+            cbSCShake3Mode.SelectedIndex = SCcurrentmodeshake3;
+            cbSCShake3Name.SelectedIndex = SCcurrentnameshake3;
+            cbSCShake3Tone.SelectedIndex = SCcurrenttoneshake3;
+
+            pbProductImage.Image = ptr[0] < imlProducts.Images.Count ? imlProducts.Images[ptr[0]] : null;
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Opens the editor that fits the clicked value box over it, holding the stored value.
+        /// </summary>
+        unsafe private void editUserInput(TextBox box)
+        {
+            byte* ptr = currentProductRecord();
+            Control editor;
+
+            if (box == txtProductName)
+            {
+                nameOldValue = Utility.Utility_convertUtf8ToUnicode((sbyte*)(ptr + PRODUCT_NAMES_OFFSET + currentInputLanguage * PRODUCT_NAME_SIZE)).Replace("\n", "\r\n");
+                txtNameInput.Text = nameOldValue;
+                editor = txtNameInput;
+            }
+            else if (timeBoxes.Contains(box))
+            {
+                DateTimePicker picker = pnlSegmentedCook.Contains(box) ? dtpSCTimeInput : dtpTimeInput;
+                picker.Value = DateTime.Today.AddSeconds(*(ushort*)(ptr + (int)box.Tag));
+                editor = picker;
+            }
+            else
+            {
+                NumericUpDown number = pnlSegmentedCook.Contains(box) ? nudSCDecimalInput : nudDecimalInput;
+                number.Maximum = isWideField(box) ? ushort.MaxValue : byte.MaxValue;
+                number.Value = isWideField(box) ? *(ushort*)(ptr + (int)box.Tag) : ptr[(int)box.Tag];
+                editor = number;
+            }
+            editor.Tag = box;
+            editor.Bounds = box.Bounds;
+            editor.Visible = true;
+            editor.BringToFront();
+            editor.Focus();
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Stores what an editor or a radio button holds into the current product. Returns false
+        /// when the value is refused.
+        /// </summary>
+        unsafe private bool readUserInput(Control input)
+        {
+            byte* ptr = currentProductRecord();
+
+            if (input == dtpSCTimeInput)
+            {
+                return readTimeInput();
+            }
+            if (input is RadioButton)
+            {
+                ptr[(int)input.Tag] = (byte)(((RadioButton)input).Checked ? 1 : 0);
+                return true;
+            }
+            if (input == txtNameInput)
+            {
+                storeName(ptr + PRODUCT_NAMES_OFFSET + currentInputLanguage * PRODUCT_NAME_SIZE, PRODUCT_NAME_SIZE, txtNameInput.szGetText());
+                loadProductNames();
+                loadSelectedProduct();
+                return true;
+            }
+
+            TextBox box = (TextBox)input.Tag;
+            int field = (int)box.Tag;
+            int value = input == dtpTimeInput ? Utility.Utility_getTimeSeconds(dtpTimeInput.Value) : (int)((NumericUpDown)input).Value;
+            if (isWideField(box))
+            {
+                *(ushort*)(ptr + field) = (ushort)value;
+            }
+            else
+            {
+                ptr[field] = (byte)value;
+            }
+            box.Text = input == dtpTimeInput ? Utility.Utility_getTimeString((ushort)value) : Convert.ToString(value);
+            GC.KeepAlive(this);
+            return true;
+        }
+
+        /// <summary>
+        /// Replaces the product pictures with the ones chosen; cancel keeps them.
+        /// </summary>
+        private void editImageList()
+        {
+            using (OpenFileDialog dlgImages = new OpenFileDialog { Multiselect = true, Title = "Image List", Filter = "Pictures|*.bmp;*.png;*.jpg;*.jpeg;*.gif|All files|*.*" })
+            {
+                if (dlgImages.ShowDialog() == DialogResult.OK)
+                {
+                    imlProducts.Images.Clear();
+                    foreach (string fileName in dlgImages.FileNames)
+                    {
+                        imlProducts.Images.Add(System.Drawing.Image.FromFile(fileName));
+                    }
+                    loadSelectedProduct();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moves the current product to the next picture of the list, after the last to the first.
+        /// </summary>
+        unsafe private void selectProductImage()
+        {
+            byte* ptr = currentProductRecord();
+
+            if (imlProducts.Images.Count > 0)
+            {
+                ptr[0] = (byte)((ptr[0] + 1) % imlProducts.Images.Count);
+                pbProductImage.Image = imlProducts.Images[ptr[0]];
+            }
+            GC.KeepAlive(this);
+        }
+
+        private void showPage(Panel page)
+        {
+            foreach (Panel panel in new[] { pnlMenuProducts, pnlSegmentedCook, pnlMenuGroups, pnllanes })
+            {
+                panel.Visible = panel == page;
+            }
+            loadProductNames();
+            loadSelectedProduct();
+        }
+
+        private void msiProducts_Click(object sender, EventArgs e)
+        {
+            cbInputLanguage.SelectedIndex = currentInputLanguage;
+            showPage(pnlMenuProducts);
+        }
+
+        private void msiSegmentedCook_Click(object sender, EventArgs e)
+        {
+            showPage(pnlSegmentedCook);
+        }
+
+        private void msiGroups_Click(object sender, EventArgs e)
+        {
+            showPage(pnlMenuGroups);
+            setGroupsView();
+        }
+
+        private void msiLanes_Click(object sender, EventArgs e)
+        {
+            loadLanesPage();
+        }
+
+        /// <summary>
+        /// Shows the lanes page with the lane group last chosen, the first one at first.
+        /// </summary>
+        private void loadLanesPage()
+        {
+            setGroupsView();
+            lanegroup.SelectedIndex = Math.Max(1, Math.Min(SelectLaneGroup, lanegroup.Items.Count)) - 1;
+            lanegroup_SelectionChangeCommitted(lanegroup, EventArgs.Empty);
+        }
+
+        private void dgvMenuGroups_SelectionChanged(object sender, EventArgs e)
+        {
+            if (dgvMenuGroups.SelectedRows.Count > 0 && currentGroup != dgvMenuGroups.SelectedRows[0].Index)
+            {
+                currentGroup = dgvMenuGroups.SelectedRows[0].Index;
+                loadSelectedGroup();
+            }
+        }
+
+        /// <summary>
+        /// Stores the group name when the user changed it; a refill of the box stores nothing.
+        /// </summary>
+        unsafe private void txtGroupName_TextChanged(object sender, EventArgs e)
+        {
+            byte* name = (byte*)Module1.JC6Menus_getProductGroups() + GROUP_NAMES_OFFSET + currentInputLanguage * GROUP_NAMES_LANGUAGE_SIZE + currentGroup * GROUP_NAME_SIZE;
+
+            if (txtGroupName.Enabled && txtGroupName.Text != Utility.Utility_convertUtf8ToUnicode((sbyte*)name))
+            {
+                storeName(name, GROUP_NAME_SIZE, txtGroupName.Text);
+                dgvMenuGroups.Rows[currentGroup].Cells[1].Value = txtGroupName.Text;
+            }
+            GC.KeepAlive(this);
+        }
+
+        unsafe private void rbGroupEnable_Click(object sender, EventArgs e)
+        {
+            byte* productGroups = (byte*)Module1.JC6Menus_getProductGroups();
+
+            productGroups[4 + currentGroup] = (byte)(rbGroupEnabled.Checked ? 1 : 0);
+            loadSelectedGroup();
+            GC.KeepAlive(this);
+        }
+
+        private void dgvMenuGroupProducts_CellClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.ColumnIndex == 1 && e.RowIndex >= 0)
+            {
+                groupProductClicked(e.RowIndex);
+            }
+        }
+
+        private void cbGroupLanguage_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (currentInputLanguage != cbGroupLanguage.SelectedIndex)
+            {
+                currentInputLanguage = cbGroupLanguage.SelectedIndex;
+                loadGroupAndProductNames();
+            }
+        }
+
+        private void lanegroup_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            SelectLaneGroup = lanegroup.SelectedIndex + 1;
+            currentGroup = lanegroup.SelectedIndex;
+            loadSelectedGroup();
+            loadSelectionFeilds();
+        }
+
+        private void languageselection_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            SelectLaneLanguage = languageselection.SelectedIndex + 1;
+            currentInputLanguage = languageselection.SelectedIndex;
+            loadSelectedGroup();
+            loadSelectionFeilds();
+        }
+
+        private void lane_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            ComboBox lane = (ComboBox)sender;
+            SaveData(lanegroup.SelectedIndex, lane.SelectedIndex, (int)lane.Tag);
         }
     }
 }

@@ -1,13 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using Menus = DorneVex.Module1;
 
 namespace DorneVex
 {
     public partial class frmMain : Form
     {
+        public frmMain()
+        {
+            InitializeComponent();
+            newMenuFile(false);
+        }
+
         /// <summary>
         /// Validates the time picked in dtpSCTimeInput against the current product's record and
         /// writes it back only when valid. The Tag of dtpSCTimeInput says which field is being
@@ -208,13 +216,14 @@ namespace DorneVex
 
         /// <summary>
         /// Starts a new menu. It goes ahead on No, or on Yes only if every group has a name and the
-        /// save succeeds. Cancel, or a failed save, leaves the current menu untouched.
+        /// save succeeds. Cancel, or a failed save, leaves the current menu untouched. The start
+        /// asks nothing.
         /// </summary>
-        private void newMenuFile()
+        private void newMenuFile(bool ask = true)
         {
             string title;
 
-            DialogResult dialogResult = MessageBox.Show("Save menu file?", "Save...", MessageBoxButtons.YesNoCancel);
+            DialogResult dialogResult = ask ? MessageBox.Show("Save menu file?", "Save...", MessageBoxButtons.YesNoCancel) : DialogResult.No;
 
             if (dialogResult == DialogResult.No || (dialogResult == DialogResult.Yes && !this.isAnyGroupNameEmpty() && this.saveMenuFile()))
             {
@@ -534,7 +543,7 @@ namespace DorneVex
                 this.dgvMenuItems.FirstDisplayedScrollingRowIndex = 0;
                 this.loadProductNames();
                 this.loadSelectedProduct();
-                this.loadSelectionFeilds();
+                this.loadLanesPage();
 
 
                 this.pnlMenuGroups.Visible = false;
@@ -545,6 +554,62 @@ namespace DorneVex
 
             GC.KeepAlive(this);
             return result;
+        }
+
+        private const int MENU_SIZE = MENU_LANES_OFFSET + LANE_ITEMS_COUNT;
+        private const int GROUPS_SIZE = GROUP_NAMES_OFFSET + 10 * GROUP_NAMES_LANGUAGE_SIZE;
+
+        /// <summary>
+        /// A menu file is the menu block followed by the groups block. A file that cannot be read
+        /// or has another length is refused and memory is left as it was.
+        /// </summary>
+        private unsafe bool readMenuFile(string fileName)
+        {
+            byte[] data;
+            try
+            {
+                data = File.ReadAllBytes(fileName);
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                return false;
+            }
+            if (data.Length != MENU_SIZE + GROUPS_SIZE)
+            {
+                return false;
+            }
+            Marshal.Copy(data, 0, (IntPtr)Menus.JC6Menus_getProductsMenu(), MENU_SIZE);
+            Marshal.Copy(data, MENU_SIZE, (IntPtr)Menus.JC6Menus_getProductGroups(), GROUPS_SIZE);
+            setGroupsView();
+            return true;
+        }
+
+        private unsafe bool writeMenuFile(string fileName)
+        {
+            byte[] data = new byte[MENU_SIZE + GROUPS_SIZE];
+            Marshal.Copy((IntPtr)Menus.JC6Menus_getProductsMenu(), data, 0, MENU_SIZE);
+            Marshal.Copy((IntPtr)Menus.JC6Menus_getProductGroups(), data, MENU_SIZE, GROUPS_SIZE);
+            try
+            {
+                File.WriteAllBytes(fileName, data);
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                MessageBox.Show("Can not write menu file!\n" + e.Message, "Warning...", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The empty menu: both blocks zeroed, then the default lanes.
+        /// </summary>
+        private unsafe void loadDefaultMenu()
+        {
+            Marshal.Copy(new byte[MENU_SIZE], 0, (IntPtr)Menus.JC6Menus_getProductsMenu(), MENU_SIZE);
+            Marshal.Copy(new byte[GROUPS_SIZE], 0, (IntPtr)Menus.JC6Menus_getProductGroups(), GROUPS_SIZE);
+            loadDefaultLaneData();
+            setGroupsView();
         }
 
         /// <summary>
@@ -769,9 +834,9 @@ namespace DorneVex
 
                 do
                 {
-                    // Every member product is added to all 12 lanes in the same order. SaveData
-                    // counts members in this same order to map a list index back to a product.
-                    if ((productLibrary2[j] & num) == num)
+                    // Every enabled member product is added to all 12 lanes in the same order.
+                    // SaveData counts them in this same order to map a list index back to a product.
+                    if ((productLibrary2[j] & num) == num && productLibrary2[j + 2] != 0)
                     {
 
                         string text2;
@@ -854,7 +919,7 @@ namespace DorneVex
                     }
                     else
                     {
-                        this.dgvMenuGroupProducts.Rows[cIndex].Cells[1].Value = false;
+                        this.dgvMenuGroupProducts.Rows[cIndex].Cells[1].Value = (productLibrary2[j] & num) == num;
                     }
                     cIndex = cIndex + 1;
                     j += 694;
