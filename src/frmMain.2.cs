@@ -1493,7 +1493,7 @@ namespace DorneVex
         }
 
         /// <summary>
-        /// Lists the product names in the language of the page that shows.
+        /// Lists the product names in the language of the page that shows, the current one selected.
         /// </summary>
         unsafe private void loadProductNames()
         {
@@ -1505,6 +1505,7 @@ namespace DorneVex
                 dgvMenuItems.Rows[itemNo].Cells[0].Value = Convert.ToString(itemNo + 1);
                 dgvMenuItems.Rows[itemNo].Cells[1].Value = Utility.Utility_convertUtf8ToUnicode((sbyte*)(menu + itemNo * PRODUCT_SIZE));
             }
+            dgvMenuItems.CurrentCell = dgvMenuItems.Rows[currentProduct].Cells[0];
             GC.KeepAlive(this);
         }
 
@@ -1696,13 +1697,26 @@ namespace DorneVex
         }
 
         /// <summary>
-        /// Shows the lanes page with the lane group last chosen, the first one at first.
+        /// Shows the lanes page in its language with the lane group last chosen, the first one at first.
         /// </summary>
         private void loadLanesPage()
         {
+            currentInputLanguage = SelectLaneLanguage - 1;
             setGroupsView();
             lanegroup.SelectedIndex = Math.Max(1, Math.Min(SelectLaneGroup, lanegroup.Items.Count)) - 1;
             lanegroup_SelectionChangeCommitted(lanegroup, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Mono raises SelectionChanged halfway through a click, while no row is selected, so the
+        /// handler above selects the previous row again; this leaves the current one alone selected.
+        /// </summary>
+        private void dgvMenuItems_SelectionChangedOnMono(object sender, EventArgs e)
+        {
+            foreach (DataGridViewRow row in dgvMenuItems.SelectedRows.Cast<DataGridViewRow>().Where(r => r.Index != currentProduct).ToList())
+            {
+                row.Selected = false;
+            }
         }
 
         private void dgvMenuGroups_SelectionChanged(object sender, EventArgs e)

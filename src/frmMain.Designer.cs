@@ -79,6 +79,7 @@ namespace DorneVex
             dgvMenuItems.Dock = DockStyle.Left;
             dgvMenuItems.Rows.Add(PRODUCT_COUNT);
             dgvMenuItems.SelectionChanged += dgvMenuItems_SelectionChanged;
+            dgvMenuItems.SelectionChanged += dgvMenuItems_SelectionChangedOnMono;
             dlgOpenFile = new OpenFileDialog();
             dlgSaveFile = new SaveFileDialog();
             pnlMenuProducts = page();
@@ -188,6 +189,7 @@ namespace DorneVex
             // lanes page
             label(pnllanes, "Lane Group", 20, 18);
             lanegroup = list(pnllanes, 120, 15, 0, "", null);
+            lanegroup.Width = 200;
             lanegroup.SelectionChangeCommitted += lanegroup_SelectionChangeCommitted;
             label(pnllanes, "Language", 20, 48);
             languageselection = list(pnllanes, 120, 45, 10, "Language ", null);
@@ -220,6 +222,7 @@ namespace DorneVex
             if (disposing)
             {
                 dgvMenuItems.SelectionChanged -= dgvMenuItems_SelectionChanged;
+                dgvMenuItems.SelectionChanged -= dgvMenuItems_SelectionChangedOnMono;
                 dgvMenuItems.ClearSelection();
                 dgvMenuGroups.ClearSelection();
                 dgvMenuGroupProducts.ClearSelection();

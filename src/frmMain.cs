@@ -358,7 +358,7 @@ namespace DorneVex
 
                 }
 
-                productLibrary = productLibrary + 0x2AE;
+                productLibrary = productLibrary + 0x2B6;
                 k--;
 
             } while (k > 0);
@@ -466,7 +466,7 @@ namespace DorneVex
                 }
 
 
-                productLibrary = productLibrary + 0x2AE;
+                productLibrary = productLibrary + 0x2B6;
             }
 
 
@@ -639,7 +639,7 @@ namespace DorneVex
                     dgvMenuGroupProducts.Rows[zero].DefaultCellStyle.BackColor = window;
                 }
                 zero += 1;
-                productsMenu = productsMenu + 0x2AE;
+                productsMenu = productsMenu + 0x2B6;
 
             } while (zero < 40);
 
@@ -1027,7 +1027,7 @@ namespace DorneVex
             int num;
             byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
 
-            byte* ptr = (byte*)Menus.JC6Menus_getProductsMenu() + (index * 0x2ae);
+            byte* ptr = (byte*)Menus.JC6Menus_getProductsMenu() + (index * 0x2b6);
 
             if (ptr[1019] != 0 && productGroups[2] > 0)
             {
@@ -1099,7 +1099,7 @@ namespace DorneVex
                     }
                     num3++;
 
-                    productLibrary += 0x2ae;
+                    productLibrary += 0x2b6;
 
                 } while (num3 < 40);
 
@@ -1125,7 +1125,7 @@ namespace DorneVex
                         num++;
                     }
                     num4++;
-                    productLibrary2 = productLibrary2 + 0x2AE;
+                    productLibrary2 = productLibrary2 + 0x2B6;
                 } while (num4 < 40);
                 // Each group has its own 24-byte block of lane slots. Example: group 0, lane 1
                 // gives offset 1 + 0 + 23 = 24, which is byte 420858.
