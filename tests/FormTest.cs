@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -62,26 +65,62 @@ namespace DorneVex.Tests
         }
 
         /// <summary>
-        /// Answers the next modal dialog with result, after prepare has seen it; returns what it showed.
+        /// Answers the next modal dialogs in turn, one result each; returns their messages (Mono's
+        /// message box keeps its text in msgbox_text) or titles.
         /// </summary>
-        protected Func<string> Answer(DialogResult result, Action<Form> prepare = null)
+        protected List<string> Answer(params DialogResult[] results)
         {
-            string shown = null;
+            List<string> shown = new List<string>();
+            List<Form> answered = new List<Form>();
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.Modal);
+                Form dialog = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.Modal && f.Visible && !answered.Contains(f));
                 if (dialog != null)
                 {
-                    timer.Stop();
-                    shown = string.Join(" ", dialog.Controls.Cast<Control>().Select(c => c.Text)) + " " + dialog.Text;
-                    prepare?.Invoke(dialog);
-                    dialog.DialogResult = result;
+                    answered.Add(dialog);
+                    FieldInfo message = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    shown.Add(message != null ? (string)message.GetValue(dialog) : dialog.Text);
+                    dialog.DialogResult = results[shown.Count - 1];
                     dialog.Close();
+                    if (shown.Count == results.Length)
+                    {
+                        timer.Stop();
+                    }
                 }
             };
             timer.Start();
-            return () => shown;
+            return shown;
+        }
+
+        protected void EditNumber(string click, decimal value, string editor = "nudDecimalInput")
+        {
+            Raise(click);
+            Get<NumericUpDown>(editor).Value = value;
+            Raise(editor + "_Leave");
+        }
+
+        protected void EditTime(string click, int seconds, string editor = "dtpTimeInput")
+        {
+            Raise(click);
+            Get<DateTimePicker>(editor).Value = DateTime.Today.AddSeconds(seconds);
+            Raise(editor + "_Leave");
+        }
+
+        protected static void SetName(int product, int language, string name)
+        {
+            byte[] text = Encoding.UTF8.GetBytes(name + "\0");
+            Marshal.Copy(text, 0, (IntPtr)(Product(product) + 3 + language * 58), text.Length);
+        }
+
+        protected static string Name(int product, int language)
+        {
+            return new string((sbyte*)(Product(product) + 3 + language * 58), 0, 57, Encoding.UTF8).Split('\0')[0];
+        }
+
+        protected static ushort Word(int product, int offset)
+        {
+            return *(ushort*)(Product(product) + offset);
         }
     }
 }
