@@ -81,8 +81,16 @@ namespace DorneVex.Tests
                     answered.Add(dialog);
                     FieldInfo message = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     shown.Add(message != null ? (string)message.GetValue(dialog) : dialog.Text);
-                    dialog.DialogResult = results[shown.Count - 1];
-                    dialog.Close();
+                    if (results[shown.Count - 1] == DialogResult.OK && dialog.AcceptButton != null)
+                    {
+                        // A file dialog only takes its file name through its own button.
+                        ((Button)dialog.AcceptButton).PerformClick();
+                    }
+                    else
+                    {
+                        dialog.DialogResult = results[shown.Count - 1];
+                        dialog.Close();
+                    }
                     if (shown.Count == results.Length)
                     {
                         timer.Stop();
