@@ -1693,15 +1693,15 @@ namespace DorneVex
 
         private void msiLanes_Click(object sender, EventArgs e)
         {
+            currentInputLanguage = SelectLaneLanguage - 1;
             loadLanesPage();
         }
 
         /// <summary>
-        /// Shows the lanes page in its language with the lane group last chosen, the first one at first.
+        /// Shows the lanes page with the lane group last chosen, the first one at first.
         /// </summary>
         private void loadLanesPage()
         {
-            currentInputLanguage = SelectLaneLanguage - 1;
             setGroupsView();
             lanegroup.SelectedIndex = Math.Max(1, Math.Min(SelectLaneGroup, lanegroup.Items.Count)) - 1;
             lanegroup_SelectionChangeCommitted(lanegroup, EventArgs.Empty);
