@@ -75,6 +75,8 @@ namespace DorneVex
         private int SCcurrentmodeshake1, SCcurrentnameshake1, SCcurrenttoneshake1;
         private int SCcurrentmodeshake2, SCcurrentnameshake2, SCcurrenttoneshake2;
         private int SCcurrentmodeshake3, SCcurrentnameshake3, SCcurrenttoneshake3;
+        // The font of the enabled groups' rows, made once for all of them.
+        private System.Drawing.Font boldGroupFont;
 
         /// <summary>
         /// Load the lane group dropdowns 

@@ -796,7 +796,7 @@ namespace DorneVex
                 dgvMenuGroups.Rows[this.currentGroup].Cells[1].Value = cellValue;
 
 
-                Font defaultCellStyle = new Font(this.dgvMenuGroups.Font, FontStyle.Bold);
+                Font defaultCellStyle = boldGroupFont ?? (boldGroupFont = new Font(this.dgvMenuGroups.Font, FontStyle.Bold));
 
                 int rowIndex = 0;
                 if (0 < productGroups[2])
