@@ -93,7 +93,7 @@ namespace DorneVex
 
             int laneSel = 0;
 
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             int grp;
 
@@ -109,7 +109,7 @@ namespace DorneVex
 
             bool groupFound;
 
-            ProductGroups_Tag* pGroups = Module1.JC6Menus_getProductGroups();
+            ProductGroups_Tag* pGroups = Menus.JC6Menus_getProductGroups();
 
             Byte lastlanegrp = pGroups->number_of_lane_groups;
 
@@ -349,7 +349,7 @@ namespace DorneVex
         /// </summary>
         unsafe private void loadDefaultLaneData()
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
             Byte firstGrp;
             byte* pLnData;
             int itemNo = 0;
@@ -404,7 +404,7 @@ namespace DorneVex
             
             int i;
 
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
             byte* laneItems = menu + MENU_LANES_OFFSET;
             int itemNo;
             int g;
@@ -418,7 +418,7 @@ namespace DorneVex
             int groupBit;
             byte* pLnData;
 
-            ProductGroups_Tag* pGroups = Module1.JC6Menus_getProductGroups();
+            ProductGroups_Tag* pGroups = Menus.JC6Menus_getProductGroups();
             Byte lastlanegrp = pGroups->number_of_lane_groups;
 
             for (i = 1; i <= lastlanegrp; i = i + 1)
@@ -544,7 +544,7 @@ namespace DorneVex
             byte* pNameEnd;
             bool result = false;
 
-            pGroups = Module1.JC6Menus_getProductGroups();
+            pGroups = Menus.JC6Menus_getProductGroups();
             grpInd = 0;
             numberOfGroups = pGroups->number_of_lane_groups;
 
@@ -1072,7 +1072,7 @@ namespace DorneVex
             {
                 byte charMapped = (byte)currentInputLanguage;
 
-                if (!Module1.JC6CharSet_isCharMapped(e.KeyChar, charMapped))
+                if (!Menus.JC6CharSet_isCharMapped(e.KeyChar, charMapped))
                 {
                     e.Handled = true;
                 }
@@ -1087,7 +1087,7 @@ namespace DorneVex
             {
                 byte charMapped = (byte)SCcurrentInputLanguage;
 
-                if (!Module1.JC6CharSet_isCharMapped(e.KeyChar, charMapped))
+                if (!Menus.JC6CharSet_isCharMapped(e.KeyChar, charMapped))
                 {
                     e.Handled = true;
                 }
@@ -1129,7 +1129,7 @@ namespace DorneVex
 
                 while (i < clipString.Length)
                 {
-                    if (clipString[i] != 0x08 && clipString[i] != 0x0d && clipString[i] != 0x0A && !Module1.JC6CharSet_isCharMapped(clipString[i], (byte)currentInputLanguage))
+                    if (clipString[i] != 0x08 && clipString[i] != 0x0d && clipString[i] != 0x0A && !Menus.JC6CharSet_isCharMapped(clipString[i], (byte)currentInputLanguage))
                     {
                         allMapped = false;
                         break;
@@ -1261,7 +1261,7 @@ namespace DorneVex
                 {
                     // LF is exempt from the character-set check. Every other character must be
                     // mapped for the current language.
-                    if (chekStr[chkInd] != 0x0A && !Module1.JC6CharSet_isCharMapped(chekStr[chkInd], (byte)currentInputLanguage))
+                    if (chekStr[chkInd] != 0x0A && !Menus.JC6CharSet_isCharMapped(chekStr[chkInd], (byte)currentInputLanguage))
                     {
                         validText = false;
                         break;
@@ -1331,7 +1331,7 @@ namespace DorneVex
 
         unsafe private void cbAfterCooking_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (currentoption != cbAfterCooking.SelectedIndex)
             {
@@ -1346,7 +1346,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake1Name_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrentnameshake1 != cbSCShake1Name.SelectedIndex)
             {
@@ -1360,7 +1360,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake2Name_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrentnameshake2 != cbSCShake2Name.SelectedIndex)
             {
@@ -1374,7 +1374,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake3Name_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrentnameshake3 != cbSCShake3Name.SelectedIndex)
             {
@@ -1388,7 +1388,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake1Mode_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             // Compares with the cached index so that the writes done while reloading the product
             // do not write it again.
@@ -1404,7 +1404,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake2Mode_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrentmodeshake2 != cbSCShake2Mode.SelectedIndex)
             {
@@ -1418,7 +1418,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake3Mode_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrentmodeshake3 != cbSCShake3Mode.SelectedIndex)
             {
@@ -1431,7 +1431,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake1Tone_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrenttoneshake1 != cbSCShake1Tone.SelectedIndex)
             {
@@ -1445,7 +1445,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake2Tone_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrenttoneshake2 != cbSCShake2Tone.SelectedIndex)
             {
@@ -1459,7 +1459,7 @@ namespace DorneVex
 
         unsafe private void cbSCShake3Tone_SelectedIndexChanged(object sender, EventArgs e)
         {
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu();
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             if (SCcurrenttoneshake3 != cbSCShake3Tone.SelectedIndex)
             {
@@ -1472,7 +1472,7 @@ namespace DorneVex
 
         unsafe private byte* currentProductRecord()
         {
-            return (byte*)Module1.JC6Menus_getProductsMenu() + MENU_PRODUCTS_OFFSET + currentProduct * PRODUCT_SIZE;
+            return (byte*)Menus.JC6Menus_getProductsMenu() + MENU_PRODUCTS_OFFSET + currentProduct * PRODUCT_SIZE;
         }
 
         /// <summary>
@@ -1500,7 +1500,7 @@ namespace DorneVex
         unsafe private void loadProductNames()
         {
             int language = pnlSegmentedCook.Visible ? SCcurrentInputLanguage : currentInputLanguage;
-            byte* menu = (byte*)Module1.JC6Menus_getProductsMenu() + MENU_PRODUCTS_OFFSET + PRODUCT_NAMES_OFFSET + language * PRODUCT_NAME_SIZE;
+            byte* menu = (byte*)Menus.JC6Menus_getProductsMenu() + MENU_PRODUCTS_OFFSET + PRODUCT_NAMES_OFFSET + language * PRODUCT_NAME_SIZE;
 
             for (int itemNo = 0; itemNo < PRODUCT_COUNT; itemNo++)
             {
@@ -1735,7 +1735,7 @@ namespace DorneVex
         /// </summary>
         unsafe private void txtGroupName_TextChanged(object sender, EventArgs e)
         {
-            byte* name = (byte*)Module1.JC6Menus_getProductGroups() + GROUP_NAMES_OFFSET + currentInputLanguage * GROUP_NAMES_LANGUAGE_SIZE + currentGroup * GROUP_NAME_SIZE;
+            byte* name = (byte*)Menus.JC6Menus_getProductGroups() + GROUP_NAMES_OFFSET + currentInputLanguage * GROUP_NAMES_LANGUAGE_SIZE + currentGroup * GROUP_NAME_SIZE;
 
             if (txtGroupName.Enabled && txtGroupName.Text != Utility.Utility_convertUtf8ToUnicode((sbyte*)name))
             {
@@ -1747,7 +1747,7 @@ namespace DorneVex
 
         unsafe private void rbGroupEnable_Click(object sender, EventArgs e)
         {
-            byte* productGroups = (byte*)Module1.JC6Menus_getProductGroups();
+            byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
 
             productGroups[4 + currentGroup] = (byte)(rbGroupEnabled.Checked ? 1 : 0);
             loadSelectedGroup();

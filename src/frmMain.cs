@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Menus = DorneVex.Module1;
 
 namespace DorneVex
 {

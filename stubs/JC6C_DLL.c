@@ -1,6 +1,6 @@
 /* Stand-in for the fryer controller's native menu library JC6C_DLL (not the maker's code): it holds
    the menu and groups blocks that the form edits in place, and tells which characters the
-   controller can show. Only the three entries of src/Module1.cs are here. */
+   controller can show. Only the three entries of src/Menus.cs are here. */
 #include <stdint.h>
 
 /* MENU_LANES_OFFSET + LANE_ITEMS_COUNT, and GROUP_NAMES_OFFSET + 10 * GROUP_NAMES_LANGUAGE_SIZE */

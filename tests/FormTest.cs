@@ -51,12 +51,12 @@ namespace DorneVex.Tests
 
         protected static byte* Menu
         {
-            get { return (byte*)Module1.JC6Menus_getProductsMenu(); }
+            get { return (byte*)Menus.JC6Menus_getProductsMenu(); }
         }
 
         protected static byte* Groups
         {
-            get { return (byte*)Module1.JC6Menus_getProductGroups(); }
+            get { return (byte*)Menus.JC6Menus_getProductGroups(); }
         }
 
         protected static byte* Product(int n)

@@ -6,7 +6,7 @@ namespace DorneVex
     /// Entry points into the native menu library. The pointers returned address memory held by the
     /// library, and the form reads and writes that memory in place.
     /// </summary>
-    public static class Module1
+    public static class Menus
     {
         [DllImport("JC6C_DLL.dll", CallingConvention = CallingConvention.Cdecl)]
         public unsafe static extern ProductGroups_Tag* JC6Menus_getProductGroups();
