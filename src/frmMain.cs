@@ -23,9 +23,9 @@ namespace DorneVex
         /// </summary>
         private unsafe bool readTimeInput()
         {
-            Int32 num;
+            Int32 seconds;
             bool updated = true;
-            int num2 = 0;
+            int earlierTime = 0;
 
             // Each product record is 694 bytes, and there are 40 of them (27760 bytes in all). All
             // offsets below are relative to this base, so for example the base + 586 here is
@@ -33,9 +33,8 @@ namespace DorneVex
             byte* ptr = (byte*)Menus.JC6Menus_getProductsMenu() + currentProduct * 694 + 352;// Menu Jump + BookmarkProduct index + Offset ( Products in Library )
             // Whole seconds taken from the picker. Both the checks and the stored value use this
             // number.
-            num = Utility.Utility_getTimeSeconds(dtpSCTimeInput.Value);
+            seconds = Utility.Utility_getTimeSeconds(dtpSCTimeInput.Value);
             string display = Utility.Utility_getTimeString(dtpSCTimeInput.Value);
-            string title;
             // Times are stored as 16-bit values spaced 6 bytes apart. Shakes are at 670, 676 and
             // 682, and cook segment j is at 592 + j*6.
             ushort* maxCookTime = (ushort*)(ptr + 586);
@@ -47,7 +46,7 @@ namespace DorneVex
             {
                 // A shake time of 0 means the shake is unused, so it does not constrain the order.
                 // Shake 1 must stay below the cook time and below every shake that is set.
-                if (num < *maxCookTime && (*shake2Time > num || 0 == *shake2Time) && (*shake3Time > num || 0 == *shake3Time))
+                if (seconds < *maxCookTime && (*shake2Time > seconds || 0 == *shake2Time) && (*shake3Time > seconds || 0 == *shake3Time))
                 {
                     updated = true;
                 }
@@ -59,7 +58,7 @@ namespace DorneVex
                 {
 
                     txtSCShake1Time.Text = display;
-                    *shake1Time = (UInt16)num;
+                    *shake1Time = (UInt16)seconds;
                 }
                 else if (*shake2Time == 0 && *shake3Time == 0)
                 {
@@ -74,7 +73,7 @@ namespace DorneVex
             {
                 // Shake 2 must be strictly above shake 1, below the cook time, and below shake 3
                 // if shake 3 is set.
-                if (num < *maxCookTime && (*shake3Time > num || 0 == *shake3Time) && *shake1Time < num)
+                if (seconds < *maxCookTime && (*shake3Time > seconds || 0 == *shake3Time) && *shake1Time < seconds)
                 {
                     updated = true;
                 }
@@ -86,7 +85,7 @@ namespace DorneVex
                 {
 
                     txtSCShake2Time.Text = display;
-                    *shake2Time = (UInt16)num;
+                    *shake2Time = (UInt16)seconds;
                 }
                 else if (*shake3Time == 0)
                 {
@@ -101,7 +100,7 @@ namespace DorneVex
             {
                 // Shake 3 has no zero exemption for the others. It must exceed both shake 1 and
                 // shake 2; an unset shake counts as 0 here.
-                if (num < *maxCookTime && num > *shake2Time && num > *shake1Time)
+                if (seconds < *maxCookTime && seconds > *shake2Time && seconds > *shake1Time)
                 {
                     updated = true;
                 }
@@ -113,7 +112,7 @@ namespace DorneVex
                 {
 
                     txtSCShake3Time.Text = display;
-                    *shake3Time = (UInt16)num;
+                    *shake3Time = (UInt16)seconds;
                 }
                 else
                 {
@@ -130,45 +129,44 @@ namespace DorneVex
                 {
                     if (object.Equals(dtpSCTimeInput.Tag, txtSCCookTime[j]))
                     {
-                        int num5 = 0;
-                        int num6 = 0;
-                        int num7 = 0;
+                        int evenSegments = 0;
+                        int oddSegments = 0;
+                        int pairedSegments = 0;
                         // Sums segments 0 to j-1 two at a time, reading segment k at 592 + 6k and
-                        // segment k+1 at 598 + 6k. num9 is the number of pairs and num7 is the
-                        // number of segments already added. Example for j = 5: num9 = 2, so
-                        // segments 0 to 3 are summed and num7 = 4.
+                        // segment k+1 at 598 + 6k. pairs is the number of pairs and pairedSegments
+                        // is the number of segments already added. Example for j = 5: pairs = 2, so
+                        // segments 0 to 3 are summed and pairedSegments = 4.
                         if (2 <= j)
                         {
-                            byte* ptr2 = ptr + 598;
-                            uint num9 = (uint)((j - 2 >> 1) + 1);
-                            num7 = (Int32)(num9 << 1);
+                            byte* oddSegment = ptr + 598;
+                            uint pairs = (uint)((j - 2 >> 1) + 1);
+                            pairedSegments = (Int32)(pairs << 1);
                             do
                             {
-                                num5 = *(ushort*)(ptr2 - 6) + num5;
-                                num6 = *(ushort*)ptr2 + num6;
-                                ptr2 = ptr2 + 0xC;
-                                num9--;
+                                evenSegments = *(ushort*)(oddSegment - 6) + evenSegments;
+                                oddSegments = *(ushort*)oddSegment + oddSegments;
+                                oddSegment = oddSegment + 0xC;
+                                pairs--;
                             }
-                            while (num9 > 0);
+                            while (pairs > 0);
                         }
                         // When j is odd, one earlier segment remains unpaired; this adds segment
-                        // num7. For j = 5 that is segment 4, and for j = 1 it is segment 0. For j
-                        // = 0 nothing is added.
-                        if (num7 < j)
+                        // pairedSegments. For j = 5 that is segment 4, and for j = 1 it is segment
+                        // 0. For j = 0 nothing is added.
+                        if (pairedSegments < j)
                         {
-                            num2 = *(ushort*)(ptr + num7 * 6 + 592) + num2;
+                            earlierTime = *(ushort*)(ptr + pairedSegments * 6 + 592) + earlierTime;
                         }
-                        num2 = num6 + num5 + num2;
-                        UInt16 num8 = *maxCookTime;
+                        earlierTime = oddSegments + evenSegments + earlierTime;
                         // The earlier segments plus the new value must fit within the total cook
                         // time. Example: max 300, earlier segments 120 + 90, so the new value may
                         // be at most 90. Later segments are not part of this sum.
-                        if (num2 <= num8 && num8 >= (num2 + num))
+                        if (earlierTime <= *maxCookTime && *maxCookTime >= (earlierTime + seconds))
                         {
 
                             // Separate per-segment limit of 0 to 3600 seconds. It is only checked
                             // once the total fits.
-                            if (num >= 0 && num <= 3600)
+                            if (seconds >= 0 && seconds <= 3600)
                             {
                                 updated = true;
                             }
@@ -182,14 +180,11 @@ namespace DorneVex
 
                                 txtSCCookTime[j].Text = display;
 
-                                *(ushort*)(ptr + j * 6 + 592) = (UInt16)num;
+                                *(ushort*)(ptr + j * 6 + 592) = (UInt16)seconds;
                             }
                             else
                             {
-                                title = "Warning";
-                                string val_80 = " to ";
-
-                                MessageBox.Show("Value is out of valid range! Valid range is from " + Utility.Utility_getTimeString((ushort)0) + val_80 + Utility.Utility_getTimeString((ushort)3600), title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                                MessageBox.Show("Value is out of valid range! Valid range is from " + Utility.Utility_getTimeString(0) + " to " + Utility.Utility_getTimeString(3600), "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             }
                         }
                         else
