@@ -262,8 +262,8 @@ namespace DorneVex
         private unsafe bool saveMenuFile()
         {
             uint j, k;
-            int num2 = 0;
-            Int32 indx = 0;
+            int emptyNames = 0;
+            Int32 namedLanguage = 0;
             byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();//Jump to Menu array
 
             //Bookmark products
@@ -278,68 +278,68 @@ namespace DorneVex
                 if (productLibrary[664] == 1)
                 {
                     int i = 0;
-                    byte* productLibrary2 = productLibrary;
+                    byte* name = productLibrary;
 
-                    // Counts empty language names in num2. indx ends up as the last language that
-                    // has a name.
+                    // Counts empty language names in emptyNames. namedLanguage ends up as the last
+                    // language that has a name.
                     do
                     {
-                        byte* strAbbreviated = productLibrary2;
-                        while (*strAbbreviated != 0)
+                        byte* nameEnd = name;
+                        while (*nameEnd != 0)
                         {
-                            strAbbreviated++;
+                            nameEnd++;
                         }
-                        if (strAbbreviated - productLibrary2 == 0)
+                        if (nameEnd - name == 0)
                         {
-                            num2++;
+                            emptyNames++;
 
                         }
                         else
                         {
-                            indx = i;
+                            namedLanguage = i;
                         }
                         i++;
-                        productLibrary2 = productLibrary2 + 0x3A;
+                        name = name + 0x3A;
 
                     } while (i < 0xA);
                     // A product with no name in any language is switched off rather than saved
                     // without a name.
-                    if (num2 == 0xA)
+                    if (emptyNames == 0xA)
                     {
                         productLibrary[664] = 0;
                     }
-                    else if (num2 >= 1)
+                    else if (emptyNames >= 1)
                     {
                         // Fills each empty language slot. If language 0 is empty, it is filled
-                        // first from language indx. After that language 0 is non-empty, so the
-                        // other empty slots receive a copy of language 0. Copies are limited to
+                        // first from language namedLanguage. After that language 0 is non-empty, so
+                        // the other empty slots receive a copy of language 0. Copies are limited to
                         // the 58-byte slot size.
-                        byte* productLibrary3 = productLibrary;
+                        byte* slot = productLibrary;
                         j = 0xAU;
                         do
                         {
-                            byte* value = productLibrary;
-                            while (*value != 0)
+                            byte* firstNameEnd = productLibrary;
+                            while (*firstNameEnd != 0)
                             {
-                                value++;
+                                firstNameEnd++;
                             }
-                            if (value - productLibrary == 0)
+                            if (firstNameEnd - productLibrary == 0)
                             {
-                                Utility.strcpy_s((sbyte*)productLibrary3, 0x3A, (sbyte*)(productLibrary + indx * 0x3A));
+                                Utility.strcpy_s((sbyte*)slot, 0x3A, (sbyte*)(productLibrary + namedLanguage * 0x3A));
                             }
                             else
                             {
-                                byte* productLibrary4 = productLibrary3;
-                                while (*productLibrary4 != 0)
+                                byte* slotEnd = slot;
+                                while (*slotEnd != 0)
                                 {
-                                    productLibrary4++;
+                                    slotEnd++;
                                 }
-                                if (productLibrary4 - productLibrary3 == 0)
+                                if (slotEnd - slot == 0)
                                 {
-                                    Utility.strcpy_s((sbyte*)productLibrary3, 0x3A, (sbyte*)productLibrary);
+                                    Utility.strcpy_s((sbyte*)slot, 0x3A, (sbyte*)productLibrary);
                                 }
                             }
-                            productLibrary3 = productLibrary3 + 0x3A;
+                            slot = slot + 0x3A;
                             j--;
 
                         } while (j > 0);
@@ -347,8 +347,8 @@ namespace DorneVex
                     }
                     // The counters are reset per product. Without this, empties from earlier
                     // products would add up and the test for 10 empties would misfire.
-                    num2 = 0;
-                    indx = 0;
+                    emptyNames = 0;
+                    namedLanguage = 0;
 
                 }
 
@@ -381,82 +381,82 @@ namespace DorneVex
         /// </summary>
         private unsafe bool saveAsNewMenuFile()
         {
-            int i = 0;
-            Int32 num1 = 0;
-            Int32 num2;
+            int emptyNames = 0;
+            Int32 namedLanguage = 0;
+            Int32 language;
             string title;
             byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
-            bool flag = false;
+            bool saved = false;
 
             //Bookmark products
 
             byte* productLibrary = productsMenu + 0x163;
-            uint num3;
-            for (num3 = 40U; num3 > 0U; num3--)
+            uint productsLeft;
+            for (productsLeft = 40U; productsLeft > 0U; productsLeft--)
             {
                 if (productLibrary[664] == 1)
                 {
-                    byte* productLibrary_1 = productLibrary;
-                    for (num2 = 0; num2 < 10; num2++)
+                    byte* name = productLibrary;
+                    for (language = 0; language < 10; language++)
                     {
-                        byte* productLibrary_3 = productLibrary_1;
+                        byte* nameEnd = name;
 
-                        while (*productLibrary_3 != 0)
+                        while (*nameEnd != 0)
                         {
-                            productLibrary_3++;
+                            nameEnd++;
                         }
 
-                        if (productLibrary_3 - productLibrary_1 == 0)
+                        if (nameEnd - name == 0)
                         {
-                            ++i;
+                            ++emptyNames;
                         }
                         else
                         {
-                            num1 = num2;
+                            namedLanguage = language;
                         }
 
 
-                        productLibrary_1 = productLibrary_1 + 0x3A;
+                        name = name + 0x3A;
                     }
-                    if (i == 10)
+                    if (emptyNames == 10)
                     {
                         productLibrary[664] = 0;
                     }
-                    else if (i >= 1)
+                    else if (emptyNames >= 1)
                     {
-                        byte* productLibrary_4 = productLibrary;
-                        uint num_3 = 10U;
-                        while (num_3 > 0U)
+                        byte* slot = productLibrary;
+                        uint slotsLeft = 10U;
+                        while (slotsLeft > 0U)
                         {
-                            byte* productLibrary_5 = productLibrary;
-                            while (*productLibrary_5 != 0)
+                            byte* firstNameEnd = productLibrary;
+                            while (*firstNameEnd != 0)
                             {
-                                productLibrary_5++;
+                                firstNameEnd++;
                             }
 
-                            if (productLibrary_5 - productLibrary == 0)
+                            if (firstNameEnd - productLibrary == 0)
                             {
-                                Utility.strcpy_s((sbyte*)productLibrary_4, 0x3A, (sbyte*)(productLibrary + num1 * 0x3A));
+                                Utility.strcpy_s((sbyte*)slot, 0x3A, (sbyte*)(productLibrary + namedLanguage * 0x3A));
                             }
                             else
                             {
-                                byte* productLibrary_6 = productLibrary_4;
-                                while (*productLibrary_6 != 0)
+                                byte* slotEnd = slot;
+                                while (*slotEnd != 0)
                                 {
-                                    productLibrary_6++;
+                                    slotEnd++;
                                 }
 
-                                if (productLibrary_6 - productLibrary_4 == 0)
+                                if (slotEnd - slot == 0)
                                 {
-                                    Utility.strcpy_s((sbyte*)productLibrary_4, 0x3A, (sbyte*)productLibrary);
+                                    Utility.strcpy_s((sbyte*)slot, 0x3A, (sbyte*)productLibrary);
                                 }
                             }
-                            productLibrary_4 = productLibrary_4 + 0x3A;
-                            --num_3;
+                            slot = slot + 0x3A;
+                            --slotsLeft;
                         }
                     }
-                    i = 0;
-                    num1 = 0;
+                    emptyNames = 0;
+                    namedLanguage = 0;
                 }
 
 
@@ -477,7 +477,7 @@ namespace DorneVex
                     if (writeMenuFile(fileName))
                     {
                         menuFileName = fileName;
-                        flag = true;
+                        saved = true;
                         title = "LANRILIN MenuSync" + " - ";
                         // The title shows only the part of the path after the last backslash.
                         title += menuFileName.Substring(menuFileName.LastIndexOf('\\') + 1);
@@ -489,7 +489,7 @@ namespace DorneVex
             {
                 MessageBox.Show("Select Product In All Lanes ");
             }
-            return flag;
+            return saved;
         }
 
         /// <summary>
