@@ -512,8 +512,7 @@ namespace DorneVex
                 {
                     this.menuFileName = src;
                     result = true;
-                    int num = src.LastIndexOf('\\');
-                    text += this.menuFileName.Substring(num + 1);
+                    text += this.menuFileName.Substring(src.LastIndexOf('\\') + 1);
                 }
                 else
                 {
@@ -616,26 +615,24 @@ namespace DorneVex
             // The base + 352 points 3 bytes before the first product name, so + 3 reaches language
             // 0. Index 667 is the enable flag at absolute 1019.
             byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu() + 352;
-            int zero = 0;
+            int row = 0;
 
             do
             {
-                Color window = SystemColors.Window;
-                dgvMenuGroupProducts.Rows[zero].DefaultCellStyle.BackColor = window;
-                dgvMenuGroupProducts.Rows[zero].Cells[0].Value = Convert.ToString(zero + 1);
-                dgvMenuGroupProducts.Rows[zero].Cells[1].Value = false;
-                var productAbbreviated = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productsMenu + currentInputLanguage * 0x3A + 0x3));
-                dgvMenuGroupProducts.Rows[zero].Cells[2].Value = productAbbreviated;
+                dgvMenuGroupProducts.Rows[row].DefaultCellStyle.BackColor = SystemColors.Window;
+                dgvMenuGroupProducts.Rows[row].Cells[0].Value = Convert.ToString(row + 1);
+                dgvMenuGroupProducts.Rows[row].Cells[1].Value = false;
+                var name = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productsMenu + currentInputLanguage * 0x3A + 0x3));
+                dgvMenuGroupProducts.Rows[row].Cells[2].Value = name;
 
                 if (productsMenu[667] == 0)
                 {
-                    window = SystemColors.Window;
-                    dgvMenuGroupProducts.Rows[zero].DefaultCellStyle.BackColor = window;
+                    dgvMenuGroupProducts.Rows[row].DefaultCellStyle.BackColor = SystemColors.Window;
                 }
-                zero += 1;
+                row += 1;
                 productsMenu = productsMenu + 0x2B6;
 
-            } while (zero < 40);
+            } while (row < 40);
 
 
 
@@ -649,47 +646,44 @@ namespace DorneVex
             }
 
             dgvMenuGroups.Rows.Clear();
-            byte b = productGroups[2];
-            if (0 < b)
+            if (0 < productGroups[2])
             {
-                this.dgvMenuGroups.Rows.Add((int)b);
+                this.dgvMenuGroups.Rows.Add(productGroups[2]);
             }
 
             this.lanegroup.Items.Clear();
-            int num2 = 0;
+            int group = 0;
             if (0 < productGroups[2])
             {
                 do
                 {
-                    this.dgvMenuGroups.Rows[num2].Cells[0].Value = Convert.ToString((num2 + 1));
+                    this.dgvMenuGroups.Rows[group].Cells[0].Value = Convert.ToString((group + 1));
                     // Group names are 28 bytes (0x1C), starting at offset 0x27. There are 8 slots
                     // per language, so the index is language * 8 + group.
-                    string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + num2) * 0x1C + 0x27));
+                    string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + group) * 0x1C + 0x27));
 
-                    this.dgvMenuGroups.Rows[num2].Cells[1].Value = text;
-                    DataGridView dataGridView = this.dgvMenuGroups;
+                    this.dgvMenuGroups.Rows[group].Cells[1].Value = text;
 
-                    this.dgvMenuGroups.Rows[num2].DefaultCellStyle.Font = dataGridView.Font;
+                    this.dgvMenuGroups.Rows[group].DefaultCellStyle.Font = this.dgvMenuGroups.Font;
 
                     object[] items = new object[]
                     {
                 text
                     };
                     this.lanegroup.Items.AddRange(items);
-                    num2++;
+                    group++;
 
 
                 }
 
-                while (num2 < productGroups[2]);
+                while (group < productGroups[2]);
 
 
             }
             // The extra item is always last, so its index equals the group count. SaveData relies
             // on this position.
-            string text3 = "ALL RECIPE";
 
-            this.lanegroup.Items.Add(text3);
+            this.lanegroup.Items.Add("ALL RECIPE");
 
             this.currentGroup = 0;
             if (productGroups[2] > 0)
@@ -719,21 +713,21 @@ namespace DorneVex
             int rowIndex;
             byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
             this.lanegroup.Items.Clear();
-            int num = 0;
+            int group = 0;
             if (0 < productGroups[2])
             {
                 do
                 {
-                    string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + num) * 0x1C + 0x27));
-                    this.dgvMenuGroups.Rows[num].Cells[1].Value = text;
+                    string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + group) * 0x1C + 0x27));
+                    this.dgvMenuGroups.Rows[group].Cells[1].Value = text;
                     object[] items = new object[]
                     {
                 text
                     };
                     this.lanegroup.Items.AddRange(items);
-                    num++;
+                    group++;
                 }
-                while (num < productGroups[2]);
+                while (group < productGroups[2]);
             }
             byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
             rowIndex = 0;
@@ -756,7 +750,7 @@ namespace DorneVex
         /// </summary>
         private unsafe void loadSelectedGroup()
         {
-            int num;
+            int groupBit;
             byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
             string text = Utility.Utility_convertUtf8ToUnicode((sbyte*)(productGroups + (this.currentInputLanguage * 8 + this.currentGroup) * 0x1C + 0x27));
 
@@ -770,8 +764,7 @@ namespace DorneVex
             {
                 txtGroupName.MaxLength = 10;
             }
-            string text_2 = text;
-            this.txtGroupName.Text = text_2;
+            this.txtGroupName.Text = text;
             // Group enable flags are one byte per group, starting at offset 4. A value of 1 means
             // enabled.
             if (1 == productGroups[this.currentGroup + 4])
@@ -782,15 +775,13 @@ namespace DorneVex
             {
                 rbGroupDisabled.Checked = true;
             }
-            string text_3 = "ALL RECIPE";
 
-            if (this.lanegroup.SelectedItem != (object)text_3)
+            if (this.lanegroup.SelectedItem != (object)"ALL RECIPE")
             {
-                string cellValue = text_2;
-                dgvMenuGroups.Rows[this.currentGroup].Cells[1].Value = cellValue;
+                dgvMenuGroups.Rows[this.currentGroup].Cells[1].Value = text;
 
 
-                Font defaultCellStyle = boldGroupFont ?? (boldGroupFont = new Font(this.dgvMenuGroups.Font, FontStyle.Bold));
+                Font boldFont = boldGroupFont ?? (boldGroupFont = new Font(this.dgvMenuGroups.Font, FontStyle.Bold));
 
                 int rowIndex = 0;
                 if (0 < productGroups[2])
@@ -801,12 +792,11 @@ namespace DorneVex
                         // Enabled groups are drawn in bold.
                         if (1 == productGroupsPtr[rowIndex])
                         {
-                            this.dgvMenuGroups.Rows[rowIndex].DefaultCellStyle.Font = defaultCellStyle;
+                            this.dgvMenuGroups.Rows[rowIndex].DefaultCellStyle.Font = boldFont;
                         }
                         else
                         {
-                            DataGridView dataGridView = this.dgvMenuGroups;
-                            this.dgvMenuGroups.Rows[rowIndex].DefaultCellStyle.Font = dataGridView.Font;
+                            this.dgvMenuGroups.Rows[rowIndex].DefaultCellStyle.Font = this.dgvMenuGroups.Font;
                         }
                         rowIndex++;
                     }
@@ -814,7 +804,7 @@ namespace DorneVex
                 }
 
                 //Getting Bit value from cmgroup
-                num = 1 << (this.currentGroup + 1);
+                groupBit = 1 << (this.currentGroup + 1);
 
 
                 byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
@@ -830,7 +820,7 @@ namespace DorneVex
                 {
                     // Every enabled member product is added to all 12 lanes in the same order.
                     // SaveData counts them in this same order to map a list index back to a product.
-                    if ((productLibrary2[j] & num) == num && productLibrary2[j + 2] != 0)
+                    if ((productLibrary2[j] & groupBit) == groupBit && productLibrary2[j + 2] != 0)
                     {
 
                         string text2;
@@ -913,7 +903,7 @@ namespace DorneVex
                     }
                     else
                     {
-                        this.dgvMenuGroupProducts.Rows[cIndex].Cells[1].Value = (productLibrary2[j] & num) == num;
+                        this.dgvMenuGroupProducts.Rows[cIndex].Cells[1].Value = (productLibrary2[j] & groupBit) == groupBit;
                     }
                     cIndex = cIndex + 1;
                     j += 694;
@@ -924,8 +914,7 @@ namespace DorneVex
             }
             else
             {
-                string text4 = "ALL RECIPE";
-                if (lanegroup.SelectedItem == (object)text4)
+                if (lanegroup.SelectedItem == (object)"ALL RECIPE")
                 {
                     this.lanesclear();
                     int i = 0;
@@ -1018,24 +1007,24 @@ namespace DorneVex
         /// </summary>
         private unsafe void groupProductClicked(int index)
         {
-            int num;
+            int groupBit;
             byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
 
             byte* ptr = (byte*)Menus.JC6Menus_getProductsMenu() + (index * 0x2b6);
 
             if (ptr[1019] != 0 && productGroups[2] > 0)
             {
-                num = 1 << (this.currentGroup + 1);
+                groupBit = 1 << (this.currentGroup + 1);
                 if (Convert.ToBoolean(this.dgvMenuGroupProducts.Rows[index].Cells[1].Value))
                 {
                     this.dgvMenuGroupProducts.Rows[index].Cells[1].Value = false;
                     // Clears only this group's bit and leaves membership in other groups intact.
-                    ptr[1017] = (byte)(ptr[1017] & ~num);
+                    ptr[1017] = (byte)(ptr[1017] & ~groupBit);
                 }
                 else
                 {
                     this.dgvMenuGroupProducts.Rows[index].Cells[1].Value = true;
-                    ptr[1017] = (byte)(ptr[1017] | num);
+                    ptr[1017] = (byte)(ptr[1017] | groupBit);
                 }
             }
 
@@ -1066,11 +1055,11 @@ namespace DorneVex
         /// </summary>
         private unsafe void SaveData(int lanegroupIndex, int laneProductIndex, int laneIndex)
         {
-            int num = 0;
+            int listed = 0;
             int selectedIndex = 0;
             int laneOffset;
             byte* productGroups = (byte*)Menus.JC6Menus_getProductGroups();
-            int num2 = 1 << (lanegroupIndex + 1);
+            int groupBit = 1 << (lanegroupIndex + 1);
             byte* productsMenu = (byte*)Menus.JC6Menus_getProductsMenu();
 
             // A group index equal to the group count means "ALL RECIPE", the last item in
@@ -1078,24 +1067,24 @@ namespace DorneVex
             if (lanegroupIndex == productGroups[2])
             {
                 // all recipes
-                int num3 = 0;
+                int product = 0;
                 byte* productLibrary = productsMenu + 1019;
                 do
                 {
                     // Only enabled products were listed, so only they are counted here.
                     if (0U < productLibrary[0])
                     {
-                        if (num == laneProductIndex)
+                        if (listed == laneProductIndex)
                         {
-                            selectedIndex = num3 + 1;
+                            selectedIndex = product + 1;
                         }
-                        num++;
+                        listed++;
                     }
-                    num3++;
+                    product++;
 
                     productLibrary += 0x2b6;
 
-                } while (num3 < 40);
+                } while (product < 40);
 
                 // laneIndex is 1-based. Lanes 1 to 12 of the all-recipes set map to bytes 420834
                 // to 420845, which are the bytes the save check reads.
@@ -1104,23 +1093,23 @@ namespace DorneVex
             else
             {
                 // all other groups
-                int num4 = 0;
+                int product = 0;
                 byte* productLibrary2 = productsMenu + 1019;
                 do
                 {
                     // Offset -2 from the flag is the group mask at 1017. A product must be both in
                     // the group and enabled to match the list.
-                    if ((productLibrary2[-2] & num2) == num2 && 0U < productLibrary2[0])
+                    if ((productLibrary2[-2] & groupBit) == groupBit && 0U < productLibrary2[0])
                     {
-                        if (num == laneProductIndex)
+                        if (listed == laneProductIndex)
                         {
-                            selectedIndex = num4 + 1;
+                            selectedIndex = product + 1;
                         }
-                        num++;
+                        listed++;
                     }
-                    num4++;
+                    product++;
                     productLibrary2 = productLibrary2 + 0x2B6;
-                } while (num4 < 40);
+                } while (product < 40);
                 // Each group has its own 24-byte block of lane slots. Example: group 0, lane 1
                 // gives offset 1 + 0 + 23 = 24, which is byte 420858.
                 laneOffset = laneIndex + lanegroupIndex * 0x18 + 0x17;
