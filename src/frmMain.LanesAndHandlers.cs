@@ -95,9 +95,9 @@ namespace DorneVex
 
             byte* menu = (byte*)Menus.JC6Menus_getProductsMenu();
 
-            int grp;
+            int product;
 
-            int grpInd;
+            int groupProduct;
 
             byte* pItem;
 
@@ -107,7 +107,7 @@ namespace DorneVex
 
             byte* currentItem;
 
-            bool groupFound;
+            bool productFound;
 
             ProductGroups_Tag* pGroups = Menus.JC6Menus_getProductGroups();
 
@@ -153,14 +153,14 @@ namespace DorneVex
                     {
 
                         // Block-0 lanes are the first 24 bytes of the lane table.
-                        grp = menu[MENU_LANES_OFFSET + i - 1];
+                        product = menu[MENU_LANES_OFFSET + i - 1];
 
-                        if (grp != 0)// stop reading values in product setup memory when item no = 0
+                        if (product != 0)// stop reading values in product setup memory when item no = 0
                         {
-                            grp = grp - 1;
-                            if (menu[MENU_PRODUCTS_OFFSET + (grp * PRODUCT_SIZE) + PRODUCT_SOLD_OFFSET] != 0)
+                            product = product - 1;
+                            if (menu[MENU_PRODUCTS_OFFSET + (product * PRODUCT_SIZE) + PRODUCT_SOLD_OFFSET] != 0)
                             {
-                                groupFound = false;
+                                productFound = false;
                                 itemNo = 0;
                                 // Each dropdown lists only sold products, in product order. The
                                 // lane's dropdown index is the count of sold products before it.
@@ -171,10 +171,10 @@ namespace DorneVex
                                 {
                                     if (pItem[PRODUCT_SOLD_OFFSET] != 0)
                                     {
-                                        if (itemNo == grp)
+                                        if (itemNo == product)
                                         {
                                             laneSel = laneInd;
-                                            groupFound = true;
+                                            productFound = true;
                                         }
                                         laneInd = laneInd + 1;
                                     }
@@ -187,7 +187,7 @@ namespace DorneVex
                                 laneInd = 0;
                             // A lane whose product is not found keeps its current dropdown
                             // selection.
-                            if (groupFound == laneFound)
+                            if (productFound == laneFound)
                                 {
                                 if (i == 1)
                                 {
@@ -246,20 +246,20 @@ namespace DorneVex
                 {
                         // Block for group g starts at 420834 + g * 24. For example, group 2 starts
                         // at 420882.
-                        grpInd = menu[MENU_LANES_OFFSET + (SelectLaneGroup * LANE_GROUP_SIZE) + i - 1];
+                        groupProduct = menu[MENU_LANES_OFFSET + (SelectLaneGroup * LANE_GROUP_SIZE) + i - 1];
 
-                        if (grpInd != 0)// stop reading values in product setup memory when item no = 0
+                        if (groupProduct != 0)// stop reading values in product setup memory when item no = 0
                         {
 
-                            grpInd = grpInd - 1;
-                            currentItem = menu + MENU_PRODUCTS_OFFSET + (grpInd * PRODUCT_SIZE);
+                            groupProduct = groupProduct - 1;
+                            currentItem = menu + MENU_PRODUCTS_OFFSET + (groupProduct * PRODUCT_SIZE);
 
                             // A lane is shown only if its product is both in the group and sold.
                             // Any other entry leaves the dropdown untouched.
                             if (((currentItem[PRODUCT_GROUPS_OFFSET] & groupSel) == groupSel) && (currentItem[PRODUCT_SOLD_OFFSET] != 0))
                             {
 
-                                groupFound = false;
+                                productFound = false;
                                 itemNo = 0;
                                 // Same index counting as the block-0 branch, but only products
                                 // that are both in the group and sold are counted.
@@ -268,10 +268,10 @@ namespace DorneVex
                                 {
                                     if (((pItem[PRODUCT_GROUPS_OFFSET] & groupSel) == groupSel) && (pItem[PRODUCT_SOLD_OFFSET] != 0))
                                     {
-                                        if (itemNo == grpInd)
+                                        if (itemNo == groupProduct)
                                         {
                                             laneSel = laneInd;
-                                            groupFound = true;
+                                            productFound = true;
                                         }
                                         laneInd = laneInd + 1;
                                     }
@@ -281,7 +281,7 @@ namespace DorneVex
                                 while (itemNo < PRODUCT_COUNT);
 
                                 laneInd = 0;
-                                if (groupFound == laneFound)
+                                if (productFound == laneFound)
                                 {
                                     if (i == 1)
                                     {
@@ -408,13 +408,13 @@ namespace DorneVex
             byte* laneItems = menu + MENU_LANES_OFFSET;
             int itemNo;
             int g;
-            int groupNo;
-            int grpInd;
+            int blockEnd;
+            int addedProduct;
             int prodInd;
             byte* pItem;
-            int fg;
-            Byte firstGrp;
-            int tempfg;
+            int laneProduct;
+            Byte firstProduct;
+            int firstMember;
             int groupBit;
             byte* pLnData;
 
@@ -423,32 +423,32 @@ namespace DorneVex
 
             for (i = 1; i <= lastlanegrp; i = i + 1)
             {
-                // groupNo is the exclusive end of group i's block. For i = 1 it is 48, giving
+                // blockEnd is the exclusive end of group i's block. For i = 1 it is 48, giving
                 // bytes 24..47. For i = 7 it is 192, the end of the table.
-                groupNo = (i + 1) * LANE_GROUP_SIZE;
+                blockEnd = (i + 1) * LANE_GROUP_SIZE;
                 // Stops before i = 8, whose block would end at 216, past the 192-byte table.
-                if (groupNo >= LANE_ITEMS_COUNT + LANE_GROUP_SIZE)
+                if (blockEnd >= LANE_ITEMS_COUNT + LANE_GROUP_SIZE)
                 {
                     break;
                 }
-                    firstGrp = 0;
-                    tempfg = 0;
-                    grpInd = 0;
-                    g = groupNo - LANE_GROUP_SIZE;
-                    if (g < groupNo)
+                    firstProduct = 0;
+                    firstMember = 0;
+                    addedProduct = 0;
+                    g = blockEnd - LANE_GROUP_SIZE;
+                    if (g < blockEnd)
                     {
                         // Finds the first valid product number already in the block. Setting g to
                         // 192 ends the scan after the first hit.
                         while (g < LANE_ITEMS_COUNT)
                         {
-                            fg = laneItems[g];
-                            if ((fg > 0) && (fg <= PRODUCT_COUNT))
+                            laneProduct = laneItems[g];
+                            if ((laneProduct > 0) && (laneProduct <= PRODUCT_COUNT))
                             {
-                                firstGrp = (byte)(fg);
+                                firstProduct = (byte)(laneProduct);
                                 g = LANE_ITEMS_COUNT;
                             }
                             g = g + 1;
-                            if (g >= groupNo)
+                            if (g >= blockEnd)
                             {
                                 break;
                             }
@@ -463,7 +463,7 @@ namespace DorneVex
                         pItem = menu + MENU_PRODUCTS_OFFSET + (itemNo * PRODUCT_SIZE);
                         if ((pItem[PRODUCT_GROUPS_OFFSET] & groupBit) != 0)
                         {
-                            tempfg = itemNo + 1;
+                            firstMember = itemNo + 1;
                             itemNo = PRODUCT_COUNT;
                         }
                         itemNo = itemNo + 1;
@@ -473,7 +473,7 @@ namespace DorneVex
                     // If the block is empty and no product is in the group, the first product with
                     // sold == 1 is added to the group. This write changes the product's group byte
                     // in the menu itself.
-                    if (firstGrp == 0 && tempfg == 0)
+                    if (firstProduct == 0 && firstMember == 0)
                     {
                             prodInd = 0;
                             do
@@ -481,7 +481,7 @@ namespace DorneVex
                                 pItem = menu + MENU_PRODUCTS_OFFSET + (prodInd * PRODUCT_SIZE);
                                 if (pItem[PRODUCT_SOLD_OFFSET] == 1)
                                 {
-                                    grpInd = prodInd + 1;
+                                    addedProduct = prodInd + 1;
                                     pItem[PRODUCT_GROUPS_OFFSET] = (byte)(pItem[PRODUCT_GROUPS_OFFSET] | groupBit);
                                     prodInd = PRODUCT_COUNT;
                                 }
@@ -490,9 +490,9 @@ namespace DorneVex
                             while (prodInd < PRODUCT_COUNT);
                     }
 
-                    if ((groupNo - LANE_GROUP_SIZE) < groupNo)
+                    if ((blockEnd - LANE_GROUP_SIZE) < blockEnd)
                     {
-                        pLnData = laneItems + (groupNo - LANE_GROUP_SIZE);
+                        pLnData = laneItems + (blockEnd - LANE_GROUP_SIZE);
 
                         // Empty bytes take, in priority, the block's own first entry, then the
                         // first group member, then the product just added. Bytes that are already
@@ -501,21 +501,21 @@ namespace DorneVex
                         {
                             if (*(pLnData) == 0)
                             {
-                                if (firstGrp >= 1 && (firstGrp <= PRODUCT_COUNT))
+                                if (firstProduct >= 1 && (firstProduct <= PRODUCT_COUNT))
                                 {
-                                    (*pLnData) = firstGrp;
+                                    (*pLnData) = firstProduct;
                                 }
-                                else if (tempfg >= 1 && (tempfg <= PRODUCT_COUNT))
+                                else if (firstMember >= 1 && (firstMember <= PRODUCT_COUNT))
                                 {
-                                    (*pLnData) = (byte)tempfg;
+                                    (*pLnData) = (byte)firstMember;
                                 }
-                                else if (grpInd >= 1 && (grpInd <= PRODUCT_COUNT))
+                                else if (addedProduct >= 1 && (addedProduct <= PRODUCT_COUNT))
                                 {
-                                    (*pLnData) = (byte)grpInd;
+                                    (*pLnData) = (byte)addedProduct;
                                 }
                             }
                             pLnData = pLnData + 1;
-                            if ((pLnData - laneItems) >= groupNo)
+                            if ((pLnData - laneItems) >= blockEnd)
                             {
                                 break;
                             }
